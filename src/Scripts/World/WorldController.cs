@@ -133,6 +133,7 @@ public class WorldController : MonoBehaviour {
 	public void PortalTransitionStart() {
 		if (!isSingularity) return;
 
+		isPortal = true;
 		portalAnim.enabled = true;
 		portalAnim.Play("SingularityPortalTransition", 0, 0f);
 	}

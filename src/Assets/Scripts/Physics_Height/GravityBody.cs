@@ -118,7 +118,7 @@ public class GravityBody : MonoBehaviour
         gravHooks.Clear();
         if (SolarController.SharedInstance)
         {
-            GameObject[] tempList = SolarController.SharedInstance.GetCachedGravHooks();
+            List<GameObject> tempList = SolarController.SharedInstance.GetCachedGravHooks();
             foreach (GameObject g in tempList)
             {
                 if (gravOnlyFromSingularity)

@@ -236,7 +236,7 @@ public class SolarController : MonoBehaviour
         //Damage the player
         if (temp < 0)
         {
-            playerScriptRef.ApplyDmg(Mathf.Abs(temp) * 0.003f * Time.deltaTime);
+            playerScriptRef.ApplyDmg(Mathf.Abs(temp) * 0.003f * Time.deltaTime, false, false, 0, Vector3.zero, 0);
         }
     }
 

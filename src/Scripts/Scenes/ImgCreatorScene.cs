@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class ImgCreatorScene
+{
+    public static void Build()
+    {
+    }
+}

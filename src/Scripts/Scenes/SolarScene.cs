@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class SolarScene
+{
+    public static void Build()
+    {
+    }
+}
