@@ -41,7 +41,7 @@ static class Program
                     case "pick": Find<TMP_Dropdown>(arg).value = int.Parse(w[2]); break;
                     case "show":
                         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
-                        foreach (var txt in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(x => x.isActiveAndEnabled))
+                        foreach (var txt in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(x => x.isActiveAndEnabled && Shown(x.transform)))
                             Console.WriteLine(txt.name + ": " + txt.text);
                         break;
                     case "quit": quit = true; break;
@@ -51,6 +51,9 @@ static class Program
             catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException) { Console.WriteLine(e.Message); }
         }
     }
+
+    // A disabled canvas draws none of the texts under it.
+    static bool Shown(Transform t) => t == null || (t.GetComponent<Canvas>() is not Canvas c || c.enabled) && Shown(t.parent);
 
     static T Find<T>(string name) where T : Component =>
         UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name) ?? throw new ArgumentException("no active " + typeof(T).Name + " named " + name);

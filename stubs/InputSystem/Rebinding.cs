@@ -36,7 +36,6 @@ namespace UnityEngine.InputSystem
             bool m_PickedCancel;
             readonly List<string> m_Match = new List<string>(), m_Exclude = new List<string>();
             Action<RebindingOperation> m_OnComplete, m_OnCancel;
-
             bool started;
 
             public RebindingOperation WithTargetBinding(int bindingIndex) { m_Target = bindingIndex; return this; }

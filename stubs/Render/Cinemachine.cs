@@ -1,4 +1,4 @@
-// Plain stand-in for Unity's Cinemachine 2.x package: camera settings as state, no camera motion or shake.
+// Plain stand-in for Unity's Cinemachine 2.x package: camera settings as state; the brain puts its camera at the live virtual camera (no blending, damping or shake).
 using UnityEngine;
 
 namespace Cinemachine
@@ -43,7 +43,24 @@ namespace Cinemachine
         public float m_HorizontalDamping = 0.5f, m_VerticalDamping = 0.5f;
     }
 
-    public class CinemachineBrain : MonoBehaviour { }
+    // Puts its camera where the live virtual camera (the active one of highest priority) is, placed at its Follow
+    // target plus the transposer's offset in the target's frame and aimed at its LookAt target; no blending or damping.
+    public class CinemachineBrain : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            CinemachineVirtualCamera live = null;
+            foreach (var v in FindObjectsOfType<CinemachineVirtualCamera>())
+                if (v.isActiveAndEnabled && (live == null || v.Priority > live.Priority)) live = v;
+            if (live == null) return;
+            Transform vt = live.transform, follow = live.Follow, look = live.LookAt;
+            var transposer = live.GetCinemachineComponent<CinemachineTransposer>();
+            if (follow != null) vt.position = follow.position + follow.rotation * (transposer != null ? transposer.m_FollowOffset : Vector3.zero);
+            if (look != null) vt.LookAt(look.position, follow != null ? follow.up : Vector3.up);
+            transform.position = vt.position;
+            transform.rotation = vt.rotation;
+        }
+    }
 
     public abstract class CinemachineExtension : MonoBehaviour { }
 

@@ -34,6 +34,7 @@ namespace UnityEngine
         public void Clear() => values.Clear();
         public void SetFloatArray(string name, float[] values) => this.values[name] = values.Clone();
         public void SetVectorArray(string name, Vector4[] values) => this.values[name] = values.Clone();
+        public float[] GetFloatArray(string name) => values.TryGetValue(name, out var v) && v is float[] f ? (float[])f.Clone() : null;
     }
 
     public class Renderer : Component

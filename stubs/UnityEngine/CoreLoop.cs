@@ -296,10 +296,10 @@ namespace UnityEngine
             var copy = CloneTree(src, map);
             copy.name = src.name + "(Clone)";
             var t = copy.transform;
+            foreach (var kv in map) if (kv.Key is Component c && !(c is Transform)) CopyFields(c, kv.Value, map);
             t.localPosition = pos ?? src.transform.position;
             t.localRotation = rot ?? src.transform.rotation;
             t.localScale = src.transform.lossyScale;
-            foreach (var kv in map) if (kv.Key is Component c) CopyFields(c, kv.Value, map);
             if (parent != null) t.SetParent(parent, pos.HasValue);
             deferLifecycle = wasDeferred;
             RefreshTree(copy);

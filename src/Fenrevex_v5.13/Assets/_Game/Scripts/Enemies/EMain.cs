@@ -102,6 +102,7 @@ public class EMain : MonoBehaviour
 
     public void RegisterEnemySpawn()
     {
+        if (sc == null) sc = SolarController.SharedInstance;
         if (sc == null || isPopcorn) return;
         sc.RegisterEnemySpawn();
     }
