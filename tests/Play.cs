@@ -23,6 +23,7 @@ static class Play
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         Time.timeScale = 1f;
+        UnityEngine.Random.InitState(7);
         GameScenes.Register();
         SceneManager.LoadScene(scene);
         Time.Step(1f / 60f);
