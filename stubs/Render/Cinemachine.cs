@@ -34,7 +34,6 @@ namespace Cinemachine
     public class CinemachineTransposer : CinemachineComponentBase
     {
         public Vector3 m_FollowOffset = new Vector3(0f, 0f, -10f);
-        public float m_XDamping = 1f, m_YDamping = 1f, m_ZDamping = 1f;
         public float m_PitchDamping, m_YawDamping, m_RollDamping;
     }
 

@@ -23,7 +23,6 @@ namespace UnityEngine
         public Material() { name = "New Material"; } // stand-in: Unity has no parameterless ctor; for scene builders
         public Material(Shader shader) { this.shader = shader; name = ""; }
         public Material(Material source) { shader = source.shader; name = source.name; _floats = new Dictionary<string, float>(source._floats); }
-        public bool HasProperty(string name) => _floats.ContainsKey(name);
         public void SetFloat(string name, float value) => _floats[name] = value;
         public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
     }
@@ -80,7 +79,6 @@ namespace UnityEngine
         Vector3[] _positions = { Vector3.zero, new Vector3(0f, 0f, 1f) };
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public int positionCount { get => _positions.Length; set => Array.Resize(ref _positions, Math.Max(0, value)); }
         public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < _positions.Length) _positions[index] = position; }
         public Vector3 GetPosition(int index) => index >= 0 && index < _positions.Length ? _positions[index] : Vector3.zero;
     }

@@ -86,7 +86,6 @@ namespace UnityEngine.Rendering.Universal
 
     public sealed class Bloom : VolumeComponent
     {
-        public MinFloatParameter threshold = new MinFloatParameter(0.9f, 0f);
         public MinFloatParameter intensity = new MinFloatParameter(0f, 0f);
         public ClampedFloatParameter scatter = new ClampedFloatParameter(0.7f, 0f, 1f);
         public ClampedIntParameter skipIterations = new ClampedIntParameter(1, 0, 16);
@@ -94,14 +93,12 @@ namespace UnityEngine.Rendering.Universal
 
     public sealed class LiftGammaGain : VolumeComponent
     {
-        public Vector4Parameter lift = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
         public Vector4Parameter gamma = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
         public Vector4Parameter gain = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
     }
 
     public sealed class ColorAdjustments : VolumeComponent
     {
-        public FloatParameter postExposure = new FloatParameter(0f);
         public ClampedFloatParameter contrast = new ClampedFloatParameter(0f, -100f, 100f);
         public ClampedFloatParameter saturation = new ClampedFloatParameter(0f, -100f, 100f);
     }

@@ -14,7 +14,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate call) { if (call != null) calls.Add(call); }
         protected void Remove(Delegate call) { calls.RemoveAll(d => d.Equals(call)); }
         protected Delegate[] Snapshot() { return calls.ToArray(); }
-        public void RemoveAllListeners() { calls.Clear(); }
     }
 
     [Serializable]

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
         static float fixedAcc, fixedTime, frameTime;
 
@@ -94,7 +93,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine(message);
     }
 
@@ -392,7 +390,7 @@ namespace UnityEngine.SceneManagement
             if (pending == null) return;
             string name = pending;
             pending = null;
-            foreach (var go in Engine.objects.Where(g => g.transform.parent == null && !g.keepOnLoad).ToArray()) Engine.DestroyNow(go);
+            foreach (var go in Engine.objects.Where(g => g.transform.parent == null).ToArray()) Engine.DestroyNow(go);
             Engine.routines.RemoveAll(r => r.owner.destroyed);
             active = name;
             if (!builders.TryGetValue(name, out var build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded: no builder registered."); return; }

@@ -36,12 +36,6 @@ namespace UnityEngine
             "World", "Player", "Enemy", "WpnEnemy", "WpnEnemy2WpnPlayerHit", "WpnPlayer", "Comet",
         };
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public class Physics
@@ -140,7 +134,7 @@ namespace UnityEngine
             {
                 if (!c.Active) continue;
                 var rb = c.attachedRigidbody;
-                bodies.Add(new Body { c = c, rb = rb, dyn = rb != null && !rb.isKinematic, p = c.WorldCenter, r = c.WorldRadius });
+                bodies.Add(new Body { c = c, rb = rb, dyn = rb != null, p = c.WorldCenter, r = c.WorldRadius });
             }
             bodies.Sort((x, y) => (x.p.x - x.r).CompareTo(y.p.x - y.r));
 

@@ -16,7 +16,6 @@ namespace UnityEngine
         public float angularDrag { get; set; } = 0.05f;
         public float maxAngularVelocity { get; set; } = 7f;
         public Vector3 centerOfMass { get; set; }
-        public bool isKinematic { get; set; }
         [field: NonSerialized] public Vector3 velocity { get; set; }
         [field: NonSerialized] public Vector3 angularVelocity { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
@@ -26,8 +25,7 @@ namespace UnityEngine
         [NonSerialized] Vector3 acc, dv, angAcc, dw;
         [NonSerialized] Quaternion? moveRot;
 
-        float InvMassDyn => 1f / Mathf.Max(mass, 1e-7f);
-        internal float InvMass => isKinematic ? 0f : InvMassDyn;
+        internal float InvMass => 1f / Mathf.Max(mass, 1e-7f);
 
         // solid sphere inertia from the collider on this object (Unity derives it from the colliders), else 1
         float Inertia()
@@ -41,9 +39,9 @@ namespace UnityEngine
         {
             switch (mode)
             {
-                case ForceMode.Force: acc += force * InvMassDyn; break;
+                case ForceMode.Force: acc += force * InvMass; break;
                 case ForceMode.Acceleration: acc += force; break;
-                case ForceMode.Impulse: dv += force * InvMassDyn; break;
+                case ForceMode.Impulse: dv += force * InvMass; break;
                 default: dv += force; break;
             }
         }
@@ -82,7 +80,6 @@ namespace UnityEngine
         {
             Transform t = transform;
             if (moveRot.HasValue) { t.rotation = moveRot.Value; moveRot = null; }
-            if (isKinematic) { acc = dv = angAcc = dw = Vector3.zero; return; }
             Vector3 v = (velocity + acc * dt + dv) * (1f / (1f + drag * dt));
             Vector3 w = (angularVelocity + angAcc * dt + dw) * (1f / (1f + angularDrag * dt));
             acc = dv = angAcc = dw = Vector3.zero;
