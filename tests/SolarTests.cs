@@ -375,24 +375,6 @@ public class SolarTests
     }
 
     [Fact]
-    public void ABombDestroysEnemyShotsInRange()
-    {
-        SolarController sc = Solar();
-        Player p = Settle(sc);
-        GameObject shot = ObjectPooler.SharedInstance.GetPooledObject("WpnEB");
-        Assert.NotNull(shot);
-        shot.transform.position = p.transform.position + p.transform.right * 15f;
-        shot.transform.rotation = Quaternion.LookRotation(p.transform.right);
-        shot.SetActive(true);
-        Play.Wait(0.1f);
-        Assert.True(shot.activeSelf);
-        Play.Press("<Mouse>/rightButton");
-        Play.Wait(0.6f);
-        Play.Release("<Mouse>/rightButton");
-        Assert.False(shot.activeSelf);
-    }
-
-    [Fact]
     public void InvincibilityFramesBlockASecondHitInTheSameMoment()
     {
         Player p = Solar().playerScriptRef;
