@@ -56,7 +56,6 @@ namespace UnityEngine
     public sealed class WaitForSecondsRealtime : YieldInstruction { internal float t; public WaitForSecondsRealtime(float time) { t = time; } }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitUntil : YieldInstruction { internal Func<bool> f; public WaitUntil(Func<bool> predicate) { f = predicate; } }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -210,7 +209,6 @@ namespace UnityEngine
                     case WaitForSecondsRealtime w: co.until = Time.unscaledTime + w.t; co.realtime = true; break;
                     case WaitForFixedUpdate _: co.wait = Wait.Fixed; break;
                     case WaitForEndOfFrame _: co.wait = Wait.EndOfFrame; co.readyFrame = Time.frameCount; break;
-                    case WaitUntil w: co.cond = w.f; break;
                     case Coroutine other: co.cond = () => other.done || !routines.Contains(other); break;
                 }
                 return;
@@ -277,17 +275,9 @@ namespace UnityEngine
         }
 
         // Instantiate: clones the hierarchy, copies serialised fields, remaps references into the clone.
-        internal static Object Clone(Object original, Vector3? pos, Quaternion? rot, Transform parent = null)
+        internal static Object Clone(Object original, Vector3? pos, Quaternion? rot)
         {
             GameObject src = original is Component oc ? oc.gameObject : original as GameObject;
-            if (src == null)
-            {
-                var so = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, so, new Dictionary<object, object>());
-                so.name = original.name + "(Clone)";
-                assets.Add(so);
-                return so;
-            }
             var map = new Dictionary<object, object>();
             bool wasDeferred = deferLifecycle;
             deferLifecycle = true;
@@ -298,7 +288,6 @@ namespace UnityEngine
             t.localPosition = pos ?? src.transform.position;
             t.localRotation = rot ?? src.transform.rotation;
             t.localScale = src.transform.lossyScale;
-            if (parent != null) t.SetParent(parent, pos.HasValue);
             deferLifecycle = wasDeferred;
             RefreshTree(copy);
             return (Object)map[original];
@@ -327,7 +316,7 @@ namespace UnityEngine
 
         static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
-            for (var t = from.GetType(); t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+            for (var t = from.GetType(); t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsNotSerialized || f.IsInitOnly) continue;
