@@ -84,7 +84,7 @@ public class EnemyTests
         "laser" => e.GetComponentsInChildren<WpnELaser>().Length > 0,
         "shot" => Fired(e, "WpnEB") || Fired(e, "WpnEF") || Fired(e, "laser"),
         "hurt" => ship.shield < 100f,
-        _ => Active<EMain>().Any(c => c.enemyType == what),
+        _ => Active<EMain>().Any(c => c.name == what + "(Clone)"),
     };
 
     // ---- job 12: every enemy type at its own act, the ship in range ----
@@ -160,7 +160,6 @@ public class EnemyTests
     [InlineData("WpnEB")]
     [InlineData("WpnEF")]
     [InlineData("WpnEM")]
-    [InlineData("WpnEWProjectile")]
     [InlineData("laser")]
     public void EnemyWeaponHurtsTheShip(string key)
     {

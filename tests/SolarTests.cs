@@ -174,9 +174,9 @@ public class SolarTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(10, p.camScriptRef.cams[2].Priority);
         Assert.False(p.camScriptRef.GetComponent<CinemachineBrain>().enabled);
-        Vector3 camPos = p.cam.transform.position;
+        Vector3 camPos = Camera.main.transform.position;
         Play.Wait(1f);
-        Assert.True(Vector3.Distance(camPos, p.cam.transform.position) > 1f);
+        Assert.True(Vector3.Distance(camPos, Camera.main.transform.position) > 1f);
         Assert.False(sc.hudRef.cGameOver.gameObject.activeSelf);
         Play.Wait(4f);
         Assert.True(sc.hudRef.cGameOver.gameObject.activeSelf);
@@ -282,7 +282,7 @@ public class SolarTests
         Play.Press("<Keyboard>/leftShift");
         Play.Wait(0.5f);
         Play.Release("<Keyboard>/leftShift");
-        Assert.True(p.cam.fieldOfView > 80f, "fov " + p.cam.fieldOfView);
+        Assert.True(Camera.main.fieldOfView > 80f, "fov " + Camera.main.fieldOfView);
 
         GameScenes.Settings.mGCamSmooth = 1f;
         GameScenes.Settings.mScreenshakeGain = 0f;
@@ -296,7 +296,7 @@ public class SolarTests
         p.transform.position = new Vector3(0f, 0f, 22f);
         p.transform.rotation = Quaternion.LookRotation(Vector3.forward, Vector3.up);
         Play.Wait(0.2f);
-        Assert.True(p.cam.fieldOfView > 100f, "fov " + p.cam.fieldOfView);
+        Assert.True(Camera.main.fieldOfView > 100f, "fov " + Camera.main.fieldOfView);
         GameScenes.Settings.Init();
     }
 

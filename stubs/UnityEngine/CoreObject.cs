@@ -99,7 +99,13 @@ namespace UnityEngine
         public Component GetComponent(Type type) => comps.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public Component GetComponent(string type) => comps.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
         public T[] GetComponents<T>() => comps.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        // This object whatever its active state, then its children (the inactive ones too only with includeInactive).
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            var list = new List<T>(GetComponents<T>());
+            foreach (var t in transform.children) Engine.Collect(t.gameObject, includeInactive, list);
+            return list.FirstOrDefault();
+        }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();

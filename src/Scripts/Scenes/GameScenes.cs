@@ -1,10 +1,13 @@
 using System;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 // The start: Unity would load the scenes and prefabs from assets; here they are built in code, once each,
 // with the game's own classes, and registered under the names the game loads them by.
@@ -35,7 +38,6 @@ public static class GameScenes
             settings.PostFXProfile.Add<Bloom>();
             settings.PostFXProfile.Add<LiftGammaGain>();
             settings.PostFXProfile.Add<ColorAdjustments>();
-            settings.PostFXVol = settings.PostFXProfile;
             settings.urpa = ScriptableObject.CreateInstance<UniversalRenderPipelineAsset>();
             settings.InputActions = InputActions;
             return settings;
@@ -51,6 +53,49 @@ public static class GameScenes
     }
 
     public static T Add<T>(string name, Transform parent) where T : Component => Obj(name, parent, typeof(T)).GetComponent<T>();
+
+    // A child object at a local position, turned by pitch and yaw.
+    public static Transform Part(string name, Transform parent, float x, float y, float z, float pitch = 0f, float yaw = 0f)
+    {
+        Transform t = Obj(name, parent).transform;
+        t.localPosition = new Vector3(x, y, z);
+        t.localRotation = Quaternion.Euler(pitch, yaw, 0f);
+        return t;
+    }
+
+    public static TMP_Text Txt(string name, Transform parent, string text)
+    {
+        TMP_Text t = Add<TextMeshProUGUI>(name, parent);
+        t.text = text;
+        return t;
+    }
+
+    public static Button Btn(string name, Transform parent, string label, params UnityAction[] onClick)
+    {
+        Button b = Add<Button>(name, parent);
+        Txt(name + "_txt", b.transform, label);
+        foreach (UnityAction a in onClick)
+            b.onClick.AddListener(a);
+        return b;
+    }
+
+    public static Slider Sl(string name, Transform parent, float min = 0f, float max = 1f)
+    {
+        Slider s = Add<Slider>(name, parent);
+        s.maxValue = max;
+        s.minValue = min;
+        return s;
+    }
+
+    // A sound source with a silent clip; it plays on awake only when asked to.
+    public static AudioSource Sound(string name, Transform parent, float seconds, bool loop = false, bool playOnAwake = false)
+    {
+        AudioSource a = Add<AudioSource>(name, parent);
+        a.clip = Clip(name, seconds);
+        a.loop = loop;
+        a.playOnAwake = playOnAwake;
+        return a;
+    }
 
     // Placeholder art: a blank material, a silent clip of a set length.
     public static Material Mat() => new Material(Shader.Find("Standard"));

@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
+using static GameScenes;
 
 // The main menu: camera, background solars and gallery, the main menu (first play and start), options,
 // controls, high scores and gallery sub-menus, each with its own EventSystem and MenuSubHandler.
@@ -16,34 +17,35 @@ public static class MenuScene
 
     public static void Build()
     {
-        GameSettings gs = GameScenes.Settings;
+        GameSettings gs = Settings;
 
         Camera cam = MainCamera(new Vector3(0f, 0f, -40f));
 
         // Background solars, skyboxes and the gallery.
-        GameObject solar = GameScenes.Obj("MenuSolar", null);
+        GameObject solar = Obj("MenuSolar", null);
         MenuMainSolarController sc = solar.AddComponent<MenuMainSolarController>();
-        sc.skyStruct = GameScenes.Obj("skyStruct", solar.transform, typeof(MeshRenderer));
+        sc.skyStruct = Obj("skyStruct", solar.transform, typeof(MeshRenderer));
         sc.skyboxes = Skyboxes();
         sc.scenes = new GameObject[5];
-        for (int i = 0; i < 5; i++) sc.scenes[i] = Backdrop("MenuSolar_" + (i < 4 ? seasons[i] : "dimensions"), solar.transform, 3 + i % 2);
-        sc.gallery = GameScenes.Obj("gallery", solar.transform);
-        sc.galleryRotator = GameScenes.Obj("galleryRotator", sc.gallery.transform);
+        for (int i = 0; i < 5; i++)
+            sc.scenes[i] = Backdrop("MenuSolar_" + (i < 4 ? seasons[i] : "dimensions"), solar.transform, 3 + i % 2);
+        sc.gallery = Obj("gallery", solar.transform);
+        sc.galleryRotator = Obj("galleryRotator", sc.gallery.transform);
         sc.galleryRotator.transform.localPosition = new Vector3(0f, 0f, -30f);
         sc.galleryEntry = new GameObject[galleryNames.Length];
         for (int i = 0; i < galleryNames.Length; i++)
         {
-            GameObject e = sc.galleryEntry[i] = GameScenes.Obj("galleryEntry_" + galleryNames[i], sc.galleryRotator.transform, typeof(MeshRenderer));
-            e.GetComponent<MeshRenderer>().sharedMaterial = GameScenes.Mat();
+            GameObject e = sc.galleryEntry[i] = Obj("galleryEntry_" + galleryNames[i], sc.galleryRotator.transform, typeof(MeshRenderer));
+            e.GetComponent<MeshRenderer>().sharedMaterial = Mat();
             Txt("galleryEntry_" + galleryNames[i] + "_txt", e.transform, galleryNames[i]);
             e.SetActive(false);
         }
 
         // The menu canvas: MenuMain, MenuSettings and Highscore live on it.
-        GameObject menu = GameScenes.Obj("Menu", null, typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler), typeof(AudioSource));
+        GameObject menu = Obj("Menu", null, typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler), typeof(AudioSource));
         menu.GetComponent<Canvas>().worldCamera = cam;
         AudioSource mus = menu.GetComponent<AudioSource>();
-        mus.clip = GameScenes.Clip("MusMenu", 120f);
+        mus.clip = Clip("MusMenu", 120f);
         mus.loop = true;
         mus.playOnAwake = false;
         MenuMain mm = menu.AddComponent<MenuMain>();
@@ -52,14 +54,15 @@ public static class MenuScene
         mm.asMusMain = mus;
         MenuSettings ms = menu.AddComponent<MenuSettings>();
         ms.GSData = gs;
-        ms.InputActions = GameScenes.InputActions;
+        ms.InputActions = InputActions;
         Highscore hs = menu.AddComponent<Highscore>();
         hs.GSData = gs;
         Transform mt = menu.transform;
 
         // The main menu, in two versions: the first play's (with a welcome) and the usual one. Sub-menus close to _MStart.
         Transform first = Panel("_MFirstPlay", mt), start = Panel("_MStart", mt);
-        Transform options = Panel("OptionsMenu", mt), controls = Panel("ControlsMenu", mt), scores = Panel("HighscoreMenu", mt), gallery = Panel("GalleryMenu", mt);
+        Transform options = Panel("OptionsMenu", mt), controls = Panel("ControlsMenu", mt);
+        Transform scores = Panel("HighscoreMenu", mt), gallery = Panel("GalleryMenu", mt);
         mm._MFirstPlay = first.gameObject;
         mm._MStart = start.gameObject;
         Txt("txtFirstPlay", first, "Welcome, pilot! Pick a season to start your first flight, or check the controls first.");
@@ -79,29 +82,29 @@ public static class MenuScene
         // Options: every setting in one auto-scrolled list.
         Transform oc = Scroll("OptionsScroll", options, true);
         int row = 0;
-        ms.a_SliderMain = Sl("a_SliderMain", oc, row++, 0, 100, ms.SetVolumeMain, 0, 100, "F0", "");
-        ms.a_SliderSFX = Sl("a_SliderSFX", oc, row++, 0, 100, ms.SetVolumeSFX, 0, 100, "F0", "");
-        ms.a_SliderMus = Sl("a_SliderMus", oc, row++, 0, 100, ms.SetVolumeMus, 0, 100, "F0", "");
+        ms.a_SliderMain = SlVal("a_SliderMain", oc, row++, 0, 100, ms.SetVolumeMain, 0, 100, "F0", "");
+        ms.a_SliderSFX = SlVal("a_SliderSFX", oc, row++, 0, 100, ms.SetVolumeSFX, 0, 100, "F0", "");
+        ms.a_SliderMus = SlVal("a_SliderMus", oc, row++, 0, 100, ms.SetVolumeMus, 0, 100, "F0", "");
         ms.a_ToggleMute = Tgl("a_ToggleMute", oc, row++, ms.SetAudioMute);
         ms.a_DropMusType = Drop("a_DropMusType", oc, row++, ms.SetMusicType, "Seasonal", "Shuffle");
         ms.v_DropResolutions = Drop("v_DropResolutions", oc, row++, ms.SetResolution);
         ms.v_DropDisplayMode = Drop("v_DropDisplayMode", oc, row++, ms.SetFullscreen, "Windowed", "Borderless", "Fullscreen");
         ms.v_DropVSync = Drop("v_DropVSync", oc, row++, ms.SetVSync, "Off", "Every frame", "Every second frame");
-        ms.v_SliderFPS = Sl("v_SliderFPS", oc, row++, 30, 240, ms.SetTargetFPS, 30, 240, "F0", " fps");
+        ms.v_SliderFPS = SlVal("v_SliderFPS", oc, row++, 30, 240, ms.SetTargetFPS, 30, 240, "F0", " fps");
         ms.v_ToggleFPSCounter = Tgl("v_ToggleFPSCounter", oc, row++, ms.SetFPSCounter);
         ms.v_DropFSAA = Drop("v_DropFSAA", oc, row++, ms.SetFSAA, "Off", "FXAA", "SMAA", "MSAA 2x", "MSAA 4x", "MSAA 8x");
-        ms.v_SliderMotionBlur = Sl("v_SliderMotionBlur", oc, row++, 0, 1, ms.SetMotionBlur, 0, 100, "F0", "%");
-        ms.v_SliderGamma = Sl("v_SliderGamma", oc, row++, -100, 100, ms.SetGamma, -100, 100, "F0", "");
-        ms.v_SliderContrast = Sl("v_SliderContrast", oc, row++, -100, 100, ms.SetContrast, -100, 100, "F0", "");
-        ms.v_SliderSaturation = Sl("v_SliderSaturation", oc, row++, -100, 100, ms.SetSaturation, -100, 100, "F0", "");
+        ms.v_SliderMotionBlur = SlVal("v_SliderMotionBlur", oc, row++, 0, 1, ms.SetMotionBlur, 0, 100, "F0", "%");
+        ms.v_SliderGamma = SlVal("v_SliderGamma", oc, row++, -100, 100, ms.SetGamma, -100, 100, "F0", "");
+        ms.v_SliderContrast = SlVal("v_SliderContrast", oc, row++, -100, 100, ms.SetContrast, -100, 100, "F0", "");
+        ms.v_SliderSaturation = SlVal("v_SliderSaturation", oc, row++, -100, 100, ms.SetSaturation, -100, 100, "F0", "");
         ms.m_ToggleLaserAim = Tgl("m_ToggleLaserAim", oc, row++, ms.SetLaserAim);
         ms.m_ToggleShowHud = Tgl("m_ToggleShowHud", oc, row++, ms.SetShowHud);
-        ms.m_SliderHudSize = Sl("m_SliderHudSize", oc, row++, 10, 30, ms.SetHudSize, 50, 150, "F0", "%");
-        ms.m_SliderHudSlant = Sl("m_SliderHudSlant", oc, row++, 0, 10, ms.SetHudSlant, 0, 100, "F0", "%");
+        ms.m_SliderHudSize = SlVal("m_SliderHudSize", oc, row++, 10, 30, ms.SetHudSize, 50, 150, "F0", "%");
+        ms.m_SliderHudSlant = SlVal("m_SliderHudSlant", oc, row++, 0, 10, ms.SetHudSlant, 0, 100, "F0", "%");
         ms.m_TogglePowPop = Tgl("m_TogglePowPop", oc, row++, ms.SetPowPop);
-        ms.m_SliderDmgSlomo = Sl("m_SliderDmgSlomo", oc, row++, 0, 10, ms.SetDmgSlomo, 0, 1, "F1", " s");
-        ms.m_SliderScreenshake = Sl("m_SliderScreenshake", oc, row++, 0, 20, ms.SetScreenshakeGain, 0, 200, "F0", "%");
-        ms.m_SliderCamSmooth = Sl("m_SliderCamSmooth", oc, row++, 0, 10, ms.SetCamSmooth, 0, 100, "F0", "%");
+        ms.m_SliderDmgSlomo = SlVal("m_SliderDmgSlomo", oc, row++, 0, 10, ms.SetDmgSlomo, 0, 1, "F1", " s");
+        ms.m_SliderScreenshake = SlVal("m_SliderScreenshake", oc, row++, 0, 20, ms.SetScreenshakeGain, 0, 200, "F0", "%");
+        ms.m_SliderCamSmooth = SlVal("m_SliderCamSmooth", oc, row++, 0, 10, ms.SetCamSmooth, 0, 100, "F0", "%");
         Button endOptions = Btn("BtnEndOptionsMenu", options, "Back", ms.EndOptionsMenu, () => Open(options, start));
         SubHandler(options, endOptions, null, ms.a_SliderMain.gameObject);
 
@@ -115,11 +118,10 @@ public static class MenuScene
             for (int idx = 0; idx < 2; idx++)
             {
                 string n = action + (idx == 0 ? "_kb" : "_pad");
-                MenuControlRebinding rb = GameScenes.Add<MenuControlRebinding>(n, cc);
-                rb.transform.localPosition = new Vector3(0f, -60f * row++, 0f);
+                MenuControlRebinding rb = Row(Add<MenuControlRebinding>(n, cc), row++);
                 rb.inputType = 1 - idx;
                 rb.bindingIdx = idx;
-                rb.InputActions = GameScenes.InputActions;
+                rb.InputActions = InputActions;
                 rb.actionRef = Ref(action);
                 rb.hint = hint;
                 rb.btn = Btn("BtnRemap_" + n, rb.transform, "");
@@ -127,18 +129,21 @@ public static class MenuScene
                 Btn("BtnResetBinding_" + n, rb.transform, "Reset", rb.ResetBinding);
                 if (!firstCtrl) firstCtrl = rb.btn.gameObject;
             }
-        foreach (var (action, idx, n) in new[] { ("PitchMouse", 0, "PitchMouse"), ("YawMouse", 0, "YawMouse"), ("Pitch", 2, "Pitch_pad"), ("Yaw", 2, "Yaw_pad"), ("MoveZ", 2, "MoveZ_pad"), ("MoveX", 2, "MoveX_pad") })
+        var axes = new[] {
+            ("PitchMouse", 0, "PitchMouse"), ("YawMouse", 0, "YawMouse"), ("Pitch", 2, "Pitch_pad"),
+            ("Yaw", 2, "Yaw_pad"), ("MoveZ", 2, "MoveZ_pad"), ("MoveX", 2, "MoveX_pad") };
+        foreach (var (action, idx, n) in axes)
         {
-            MenuControlAxisProc ap = GameScenes.Add<MenuControlAxisProc>(n, cc);
-            ap.transform.localPosition = new Vector3(0f, -60f * row++, 0f);
+            MenuControlAxisProc ap = Row(Add<MenuControlAxisProc>(n, cc), row++);
             ap.bindingIdx = idx;
             ap.actionRef = Ref(action);
-            ap.slSens = Sl("slSens_" + n, ap.transform, 0, 0, 20, null, 0, ap.sensMax, "F1", "x");
+            ap.slSens = SlVal("slSens_" + n, ap.transform, 0, 0, 20, null, 0, ap.sensMax, "F1", "x");
             ap.toInv = Tgl("toInv_" + n, ap.transform, 0, null);
         }
         MenuControlDefaults defaults = controls.gameObject.AddComponent<MenuControlDefaults>();
         Btn("BtnResetAllOverrides", controls, "Defaults", defaults.ResetAllOverrides);
-        Button endControls = Btn("BtnEndControlsMenu", controls, "Back", () => controls.gameObject.SetActive(false), ms.EndOptionsMenu, () => Open(null, start));
+        Button endControls = Btn("BtnEndControlsMenu", controls, "Back",
+            () => controls.gameObject.SetActive(false), ms.EndOptionsMenu, () => Open(null, start));
         SubHandler(controls, endControls, null, firstCtrl);
 
         // High scores: mode dropdown, three rows (name, solar, score), reset.
@@ -147,8 +152,8 @@ public static class MenuScene
         mh.GSData = gs;
         mh.mode = Drop("mode", scores, 0, null, "Spring", "Summer", "Autumn", "Winter", "Dimensions");
         mh.mode.onValueChanged.AddListener(_ => mh.UpdateScoreTable());
-        mh.table = GameScenes.Obj("table", scores, typeof(RectTransform));
-        mh.colSolar = GameScenes.Obj("colSolar", mh.table.transform, typeof(RectTransform));
+        mh.table = Obj("table", scores, typeof(RectTransform));
+        mh.colSolar = Obj("colSolar", mh.table.transform, typeof(RectTransform));
         mh.ids = new TMP_Text[3];
         mh.solars = new TMP_Text[3];
         mh.scores = new TMP_Text[3];
@@ -176,31 +181,22 @@ public static class MenuScene
     // A camera tagged MainCamera with a skybox (scenes built in code share it).
     public static Camera MainCamera(Vector3 position)
     {
-        GameObject cam = GameScenes.Obj("Main Camera", null, typeof(Camera), typeof(Skybox), typeof(UniversalAdditionalCameraData));
+        GameObject cam = Obj("Main Camera", null, typeof(Camera), typeof(Skybox), typeof(UniversalAdditionalCameraData));
         cam.tag = "MainCamera";
         cam.transform.position = position;
         return cam.GetComponent<Camera>();
     }
 
-    public static Material[] Skyboxes()
-    {
-        Material[] sky = new Material[seasons.Length];
-        for (int i = 0; i < sky.Length; i++)
-        {
-            sky[i] = GameScenes.Mat();
-            sky[i].name = "Skybox_" + seasons[i];
-        }
-        return sky;
-    }
+    public static Material[] Skyboxes() => new[] { Mat(), Mat(), Mat(), Mat() };
 
     // A background solar: a singularity and a few worlds (placeholder art), inactive until selected.
     public static GameObject Backdrop(string name, Transform parent, int worlds)
     {
-        GameObject scene = GameScenes.Obj(name, parent);
+        GameObject scene = Obj(name, parent);
         for (int i = 0; i <= worlds; i++)
         {
-            GameObject w = GameScenes.Obj(i == 0 ? "Singularity" : "World_" + i, scene.transform, typeof(MeshRenderer));
-            w.GetComponent<MeshRenderer>().sharedMaterial = GameScenes.Mat();
+            GameObject w = Obj(i == 0 ? "Singularity" : "World_" + i, scene.transform, typeof(MeshRenderer));
+            w.GetComponent<MeshRenderer>().sharedMaterial = Mat();
             w.transform.localPosition = Quaternion.Euler(0f, 360f / worlds * i, 0f) * new Vector3(0f, 0f, i * 12f);
             w.transform.localScale = Vector3.one * (i == 0 ? 3f : 8f / i);
         }
@@ -214,12 +210,12 @@ public static class MenuScene
         to.gameObject.SetActive(true);
     }
 
-    static InputActionReference Ref(string action) => InputActionReference.Create(GameScenes.InputActions.FindActionMap("Player").FindAction(action));
+    static InputActionReference Ref(string action) => InputActionReference.Create(InputActions.FindActionMap("Player").FindAction(action));
 
     // A sub-menu root: its own EventSystem (the current one while it is open) and MenuSubHandler; inactive until opened.
     static Transform Panel(string name, Transform parent)
     {
-        GameObject go = GameScenes.Obj(name, parent, typeof(RectTransform), typeof(EventSystem), typeof(MenuSubHandler));
+        GameObject go = Obj(name, parent, typeof(RectTransform), typeof(EventSystem), typeof(MenuSubHandler));
         go.SetActive(false);
         return go.transform;
     }
@@ -238,43 +234,26 @@ public static class MenuScene
     // A scroll view whose content holds the menu's items; auto-scrolled to the selection, or scrolled by hand.
     static Transform Scroll(string name, Transform parent, bool auto)
     {
-        GameObject go = GameScenes.Obj(name, parent, typeof(RectTransform), typeof(ScrollRect));
+        GameObject go = Obj(name, parent, typeof(RectTransform), typeof(ScrollRect));
         ScrollRect sr = go.GetComponent<ScrollRect>();
         sr.horizontal = false;
-        sr.content = (RectTransform)GameScenes.Obj(name.Replace("Scroll", "Content"), go.transform, typeof(RectTransform)).transform;
+        sr.content = (RectTransform)Obj(name.Replace("Scroll", "Content"), go.transform, typeof(RectTransform)).transform;
         if (auto) go.AddComponent<MenuScrollRectAutoScroll>();
         else go.AddComponent<MenuScrollRectManualScroll>().scrollRect = sr;
         return sr.content;
     }
 
-    static TMP_Text Txt(string name, Transform parent, string text)
+    // A menu list item at its row.
+    static T Row<T>(T c, int row) where T : Component
     {
-        TMP_Text t = GameScenes.Add<TextMeshProUGUI>(name, parent);
-        t.text = text;
-        return t;
-    }
-
-    static Button Btn(string name, Transform parent, string label, params UnityAction[] onClick)
-    {
-        Button b = GameScenes.Add<Button>(name, parent);
-        Txt(name + "_txt", b.transform, label);
-        foreach (UnityAction a in onClick) b.onClick.AddListener(a);
-        return b;
-    }
-
-    static T Item<T>(string name, Transform parent, int row) where T : Component
-    {
-        T c = GameScenes.Add<T>(name, parent);
         c.transform.localPosition = new Vector3(0f, -60f * row, 0f);
         return c;
     }
 
-    // A slider with its MenuSlVal2Txt value text (min..max shown as tMin..tMax).
-    static Slider Sl(string name, Transform parent, int row, float min, float max, UnityAction<float> set, float tMin, float tMax, string acc, string suffix)
+    // A slider at its row with its MenuSlVal2Txt value text (min..max shown as tMin..tMax).
+    static Slider SlVal(string name, Transform parent, int row, float min, float max, UnityAction<float> set, float tMin, float tMax, string acc, string suffix)
     {
-        Slider s = Item<Slider>(name, parent, row);
-        s.maxValue = max;
-        s.minValue = min;
+        Slider s = Row(Sl(name, parent, min, max), row);
         MenuSlVal2Txt v = s.gameObject.AddComponent<MenuSlVal2Txt>();
         v.sl = s;
         v.txt = Txt(name + "_txt", s.transform, "");
@@ -289,14 +268,14 @@ public static class MenuScene
 
     static Toggle Tgl(string name, Transform parent, int row, UnityAction<bool> set)
     {
-        Toggle t = Item<Toggle>(name, parent, row);
+        Toggle t = Row(Add<Toggle>(name, parent), row);
         if (set != null) t.onValueChanged.AddListener(set);
         return t;
     }
 
     static TMP_Dropdown Drop(string name, Transform parent, int row, UnityAction<int> set, params string[] options)
     {
-        TMP_Dropdown d = Item<TMP_Dropdown>(name, parent, row);
+        TMP_Dropdown d = Row(Add<TMP_Dropdown>(name, parent), row);
         d.AddOptions(new List<string>(options));
         d.captionText = Txt(name + "_txt", d.transform, "");
         if (set != null) d.onValueChanged.AddListener(set);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Cinemachine;
 using UnityEngine;
+using static GameScenes;
 
 // The solar scene's pooled prefabs (Unity keeps them as prefab assets): weapons, comet, power-ups, enemies, FX.
 public static class SolarPrefabs
@@ -15,19 +16,20 @@ public static class SolarPrefabs
         SolarPrefabs.holder = holder;
         pools = new List<ObjectPooler.Pool>();
         Weapons();
-        Comet();
+        CometPrefab();
         PowerUps();
         Enemies();
         Effects();
         return pools;
     }
 
-    // ---- weapons ----
+    //Weapons
     static void Weapons()
     {
         GameObject wpnP = Prefab("WpnP", 40, "WpnP", "WpnPlayer", typeof(Rigidbody), typeof(SphereCollider), typeof(WpnPBullet));
         Body(wpnP, 0.1f, 0f, 0f, 0.5f, true);
-        wpnP.GetComponent<WpnPBullet>().bulletComp = new[] { Model("bulletComp0", wpnP.transform, 0.4f).gameObject, Model("bulletComp1", wpnP.transform, 0.6f).gameObject };
+        WpnPBullet bullet = wpnP.GetComponent<WpnPBullet>();
+        bullet.bulletComp = new[] { Model("bulletComp0", wpnP.transform, 0.4f).gameObject, Model("bulletComp1", wpnP.transform, 0.6f).gameObject };
 
         GameObject wpnEB = Prefab("WpnEB", 60, "WpnE", "WpnEnemy", typeof(Rigidbody), typeof(SphereCollider), typeof(WpnEBullet));
         Body(wpnEB, 0.1f, 0f, 0f, 0.5f, true);
@@ -42,75 +44,73 @@ public static class SolarPrefabs
         WpnEMissile missile = wpnEM.GetComponent<WpnEMissile>();
         missile.missileComp = Model("missileComp", wpnEM.transform, 0.5f).gameObject;
         missile.asLock = Sound("asLock", wpnEM.transform, 0.2f);
-
-        // the wisp: charges, then lets go of a bullet (or now and then a fireball) and fades
-        GameObject wisp = Prefab("WpnEWProjectile", 6, "WpnE", "WpnEnemy");
-        WpnEWProjectile w = wisp.AddComponent<WpnEWProjectile>();
-        w.bulletChargeFX = Particles("bulletChargeFX", wisp.transform, true);
-        w.fireballChargeFX = Particles("fireballChargeFX", wisp.transform, true);
-        w.bulletSpawnPnt = Part("bulletSpawnPnt", wisp.transform, 0f, 0f, 1.5f);
-        w.fireballSpawnPnt = Part("fireballSpawnPnt", wisp.transform, 0f, 0f, 2f);
     }
 
     // An enemy laser (child of its enemy, aimed along its forward): line, impulse, beam and impact particles, loop and hit sounds.
     static WpnELaser Laser(string name, Transform parent, float x, float y, float z, float pitch, float yaw)
     {
-        GameObject go = GameScenes.Obj(name, parent, typeof(LineRenderer), typeof(CinemachineImpulseSource), typeof(WpnELaser));
+        GameObject go = Obj(name, parent, typeof(LineRenderer), typeof(CinemachineImpulseSource), typeof(WpnELaser));
         go.transform.localPosition = new Vector3(x, y, z);
         go.transform.localRotation = Quaternion.Euler(pitch, yaw, 0f);
         go.tag = "WpnE";
         go.layer = LayerMask.NameToLayer("WpnEnemy");
-        go.GetComponent<LineRenderer>().material = GameScenes.Mat();
+        go.GetComponent<LineRenderer>().material = Mat();
         WpnELaser laser = go.GetComponent<WpnELaser>();
         laser.laserFX = Particles("laserFX", go.transform, true);
         laser.impactFX = Particles("impactFX", go.transform, true);
-        laser.asLoop = Sound("asLoop", go.transform, 2f, true);
+        laser.asLoop = Sound("asLoop", go.transform, 2f, true, true);
         laser.asHit = Sound("asHit", go.transform, 0.3f);
         return laser;
     }
 
-    // ---- comet ----
-    static void Comet()
+    //Comet
+    static void CometPrefab()
     {
         GameObject go = Prefab("Comet", 10, "Untagged", "Comet", typeof(Rigidbody), typeof(CapsuleCollider), typeof(Comet));
         Rigidbody rb = go.GetComponent<Rigidbody>();
-        rb.mass = 10f; rb.drag = 8f; rb.angularDrag = 5f;
+        rb.mass = 10f;
+        rb.drag = 8f;
+        rb.angularDrag = 5f;
         CapsuleCollider col = go.GetComponent<CapsuleCollider>();
-        col.radius = 4f; col.isTrigger = true;
+        col.radius = 4f;
+        col.isTrigger = true;
         Comet comet = go.GetComponent<Comet>();
-        comet.airEnemyTrigger = GameScenes.Obj("airEnemyTrigger", go.transform, typeof(SphereCollider));
+        comet.airEnemyTrigger = Obj("airEnemyTrigger", go.transform, typeof(SphereCollider));
         comet.airEnemyTrigger.layer = go.layer;
         SphereCollider air = comet.airEnemyTrigger.GetComponent<SphereCollider>();
-        air.radius = 15f; air.isTrigger = true;
+        air.radius = 15f;
+        air.isTrigger = true;
         comet.airEnemyTrigger.SetActive(false);
         comet.spawner = Part("spawner", go.transform, 0f, 0f, 0f);
         comet.cometModel = Model("cometModel", go.transform, 4f).gameObject;
         comet.trailFX = Particles("trailFX", go.transform, true).gameObject;
         comet.spawnFX = Particles("spawnFX", go.transform, false).gameObject;
-        Sound("asSpawn", comet.spawnFX.transform, 1.5f).playOnAwake = true;
+        // the spawn sound on spawnFX itself (Comet sets its volume while spawnFX is off); it plays on awake when spawnFX is shown
+        comet.spawnFX.AddComponent<AudioSource>().clip = Clip("asSpawn", 1.5f);
         comet.spawnFX.SetActive(false);
         comet.asEngine = Sound("asEngine", go.transform, 2f, true);
     }
 
-    // ---- power-ups and loot ----
+    //Power-ups and loot
     static void PowerUps()
     {
         GameObject powL = Prefab("PowL", 8, "Untagged", null, typeof(Rigidbody), typeof(SphereCollider), typeof(GravityBody), typeof(PowL));
         Body(powL, 1f, 3f, 5f, 0.4f, false);
         PowL l = powL.GetComponent<PowL>();
-        for (int i = 0; i < 3; i++) l.powT[i] = Model("powT" + i, powL.transform, 1f).gameObject;
-        for (int i = 0; i < 2; i++) l.rotator[i] = Part("rotator" + i, powL.transform, 0f, 0f, 0f).gameObject;
+        for (int i = 0; i < 3; i++)
+            l.powT[i] = Model("powT" + i, powL.transform, 1f).gameObject;
+        for (int i = 0; i < 2; i++)
+            l.rotator[i] = Part("rotator" + i, powL.transform, 0f, 0f, 0f).gameObject;
         l.ps = Particles("ps", powL.transform, true);
 
         GameObject powS = Prefab("PowS", 60, "Untagged", null, typeof(Rigidbody), typeof(SphereCollider), typeof(GravityBody), typeof(PowS));
         Body(powS, 1f, 3f, 5f, 0.3f, false);
         PowS s = powS.GetComponent<PowS>();
-        s.powMat = new[] { GameScenes.Mat(), GameScenes.Mat() };
-        s.powMat[0].name = "powShield"; s.powMat[1].name = "powWeapon";
+        s.powMat = new[] { Mat(), Mat() };
         s.powRend = Model("powRend", powS.transform, 0.5f);
     }
 
-    // ---- enemies ----
+    //Enemies
     static void Enemies()
     {
         // EArc: ground; turns to the ship, charges, then sweeps an arc of bullets or fans them out
@@ -119,7 +119,7 @@ public static class SolarPrefabs
         arc.chargeFX = Particles("chargeFX", e.transform, true);
         arc.asChargeSFX = Sound("asChargeSFX", e.transform, 2f);
         arc.asWpn = Sound("asWpn", e.transform, 0.2f);
-        arc.acWpn = new[] { GameScenes.Clip("acWpn0", 0.2f), GameScenes.Clip("acWpn1", 0.3f) };
+        arc.acWpn = new[] { Clip("acWpn0", 0.2f), Clip("acWpn1", 0.3f) };
         arc.wpnSpawn = new[] { Part("wpnSpawn0", e.transform, 0f, -1.5f, 0f), Part("wpnSpawn1", e.transform, 0f, -1.5f, 0f) };
         arc.crystalRotator = Model("crystalRotator", e.transform, 1f, 0f, 2.5f).gameObject;
 
@@ -140,22 +140,29 @@ public static class SolarPrefabs
         e = Enemy<ECross>("ECross", 6, 6f, 30f, 300f, 2000, "FXEExplodeL");
         Air(e, 2f);
         ECross cross = e.GetComponent<ECross>();
-        cross.missileSpawn = new[] { Part("missileSpawn0", e.transform, 7.5f, 0f, 0f, 0f, 90f), Part("missileSpawn1", e.transform, -7.5f, 0f, 0f, 0f, -90f),
+        cross.missileSpawn = new[] {
+            Part("missileSpawn0", e.transform, 7.5f, 0f, 0f, 0f, 90f), Part("missileSpawn1", e.transform, -7.5f, 0f, 0f, 0f, -90f),
             Part("missileSpawn2", e.transform, 0f, 7.5f, 0f, -90f, 0f), Part("missileSpawn3", e.transform, 0f, -7.5f, 0f, 90f, 0f) };
         cross.rotatorH = Part("rotatorH", e.transform, 0f, 0f, 0f).gameObject;
         cross.rotatorV = Part("rotatorV", e.transform, 0f, 0f, 0f).gameObject;
         cross.laserH = new GameObject[4];
-        for (int i = 0; i < 4; i++) cross.laserH[i] = Laser("laserH" + i, cross.rotatorH.transform, 0f, 0f, 0f, 0f, 45f + 90f * i).gameObject;
-        cross.laserV = new[] { Laser("laserV0", cross.rotatorV.transform, 0f, 0f, 0f, 90f, 0f).gameObject, Laser("laserV1", cross.rotatorV.transform, 0f, 0f, 0f, -90f, 0f).gameObject };
-        foreach (GameObject l in cross.laserH) l.SetActive(false);
-        foreach (GameObject l in cross.laserV) l.SetActive(false);
+        for (int i = 0; i < 4; i++)
+            cross.laserH[i] = Laser("laserH" + i, cross.rotatorH.transform, 0f, 0f, 0f, 0f, 45f + 90f * i).gameObject;
+        cross.laserV = new[] {
+            Laser("laserV0", cross.rotatorV.transform, 0f, 0f, 0f, 90f, 0f).gameObject,
+            Laser("laserV1", cross.rotatorV.transform, 0f, 0f, 0f, -90f, 0f).gameObject };
+        foreach (GameObject l in cross.laserH)
+            l.SetActive(false);
+        foreach (GameObject l in cross.laserV)
+            l.SetActive(false);
         cross.crystalRotator = Model("crystalRotator", e.transform, 2f, 0f, 6f).gameObject;
 
         // EDeck: ground; charges, then fires from both sides while turning; a missile from the top now and then
         e = Enemy<EDeck>("EDeck", 6, 3f, 6f, 100f, 900, "FXEExplodeM");
         e.doDetectPlayerAir = true;
         EDeck deck = e.GetComponent<EDeck>();
-        deck.wpnSpawnSide = new[] { Part("wpnSpawnSide0", e.transform, 3.5f, 0.5f, 0f, 0f, 90f), Part("wpnSpawnSide1", e.transform, -3.5f, 0.5f, 0f, 0f, -90f) };
+        deck.wpnSpawnSide = new[] {
+            Part("wpnSpawnSide0", e.transform, 3.5f, 0.5f, 0f, 0f, 90f), Part("wpnSpawnSide1", e.transform, -3.5f, 0.5f, 0f, 0f, -90f) };
         deck.wpnSpawnTop = Part("wpnSpawnTop", e.transform, 0f, 4f, 0f, -90f, 0f);
         deck.chargeFX = Particles("chargeFX", e.transform, true);
         deck.asChargeSFX = Sound("asChargeSFX", e.transform, 2f);
@@ -178,9 +185,10 @@ public static class SolarPrefabs
         shield.gravityShieldTrans = Part("gravityShieldTrans", e.transform, 0f, 0f, 8f);
         shield.gravityShieldTrans.gameObject.layer = e.gameObject.layer;
         SphereCollider field = shield.gravityShieldTrans.gameObject.AddComponent<SphereCollider>();
-        field.radius = 4f; field.isTrigger = true;
+        field.radius = 4f;
+        field.isTrigger = true;
         shield.asBounce = Sound("asBounce", e.transform, 0.3f);
-        shield.acBounce = new[] { GameScenes.Clip("acBounce0", 0.2f), GameScenes.Clip("acBounce1", 0.4f) };
+        shield.acBounce = new[] { Clip("acBounce0", 0.2f), Clip("acBounce1", 0.4f) };
 
         // EHub: ground, steadfast; lets out waves of creeps, missiles now and then
         e = Enemy<EHub>("EHub", 6, 4f, 40f, 200f, 1500, "FXEExplodeL");
@@ -189,14 +197,14 @@ public static class SolarPrefabs
         EHub hub = e.GetComponent<EHub>();
         hub.creepSpawnCfg01 = Ring("creepSpawnCfg01_", e.transform, 8, 7f, 2f, 0f, -10f);
         hub.creepSpawnCfg02 = Ring("creepSpawnCfg02_", e.transform, 8, 7f, 4f, 22.5f, -30f);
-        hub.creepSpawnCfg03 = Ring("creepSpawnCfg03_", e.transform, 12, 8f, 3f, 15f, -15f);
         hub.asSpawn = Sound("asSpawn", e.transform, 0.3f);
         hub.wpnSpawn = Part("wpnSpawn", e.transform, 0f, 5f, 0f, -90f, 0f);
         hub.rotator = Model("rotator", e.transform, 3f, 0f, 3f).gameObject;
 
         // EKami: ground; chases and rams the ship
         e = Enemy<EKami>("EKami", 6, 1.5f, 2f, 25f, 400, "FXEExplodeS");
-        e.colDmg = 20f; e.colForce = 120f;
+        e.colDmg = 20f;
+        e.colForce = 120f;
         e.GetComponent<EKami>().crystalRotator = Model("crystalRotator", e.transform, 1f, 0f, 1.5f).gameObject;
 
         // EOdyssey: air, steadfast; rapid bullets from two spinning lugs, fireballs in turns
@@ -230,7 +238,8 @@ public static class SolarPrefabs
         // ESparow: ground; wanders and drops vortices behind it while the ship is near
         e = Enemy<ESparow>("ESparow", 6, 2.5f, 4f, 80f, 800, "FXEExplodeM");
         ESparow sparow = e.GetComponent<ESparow>();
-        sparow.vortexSpawn = new[] { Part("vortexSpawn0", e.transform, 2f, 1.5f, -3.5f, 0f, 150f), Part("vortexSpawn1", e.transform, -2f, 1.5f, -3.5f, 0f, 210f) };
+        sparow.vortexSpawn = new[] {
+            Part("vortexSpawn0", e.transform, 2f, 1.5f, -3.5f, 0f, 150f), Part("vortexSpawn1", e.transform, -2f, 1.5f, -3.5f, 0f, 210f) };
         sparow.asSpawn = Sound("asSpawn", e.transform, 0.3f);
         sparow.crystalRotator = Model("crystalRotator", e.transform, 1f, 0f, 2.5f).gameObject;
 
@@ -239,11 +248,12 @@ public static class SolarPrefabs
         ETank tank = e.GetComponent<ETank>();
         tank.wpnSpawn00 = Part("wpnSpawn00", e.transform, 0f, 1.5f, 1.5f);
         tank.wpnSpawn01Rotator = Part("wpnSpawn01Rotator", tank.wpnSpawn00, 0f, 0f, 2.5f).gameObject;
-        tank.wpnSpawn01 = new[] { Part("wpnSpawn010", tank.wpnSpawn01Rotator.transform, 0.6f, 0f, 0f), Part("wpnSpawn011", tank.wpnSpawn01Rotator.transform, -0.6f, 0f, 0f) };
+        Transform fork = tank.wpnSpawn01Rotator.transform;
+        tank.wpnSpawn01 = new[] { Part("wpnSpawn010", fork, 0.6f, 0f, 0f), Part("wpnSpawn011", fork, -0.6f, 0f, 0f) };
         tank.laser = Laser("laser", tank.wpnSpawn00, 0f, 0f, 1f, 0f, 0f).gameObject;
         tank.laser.SetActive(false);
         tank.asWpn = Sound("asWpn", e.transform, 0.2f);
-        tank.acWpn = new[] { GameScenes.Clip("acWpn0", 0.2f), GameScenes.Clip("acWpn1", 0.3f) };
+        tank.acWpn = new[] { Clip("acWpn0", 0.2f), Clip("acWpn1", 0.3f) };
         tank.crystalRotator = Model("crystalRotator", e.transform, 1f, 0f, 3f).gameObject;
         tank.chargeFX = Particles("chargeFX", e.transform, true);
         tank.asChargeSFX = Sound("asChargeSFX", e.transform, 2f);
@@ -268,8 +278,10 @@ public static class SolarPrefabs
         EVir vir = e.GetComponent<EVir>();
         vir.rotator = Part("rotator", e.transform, 0f, 0f, 0f).gameObject;
         vir.laser = new GameObject[3];
-        for (int i = 0; i < 3; i++) vir.laser[i] = Laser("laser" + i, vir.rotator.transform, 0f, -1f, 0f, 6f, 120f * i).gameObject;
-        foreach (GameObject l in vir.laser) l.SetActive(false);
+        for (int i = 0; i < 3; i++)
+            vir.laser[i] = Laser("laser" + i, vir.rotator.transform, 0f, -1f, 0f, 6f, 120f * i).gameObject;
+        foreach (GameObject l in vir.laser)
+            l.SetActive(false);
         vir.chargeFX = Particles("chargeFX", e.transform, true);
         vir.asChargeSFX = Sound("asChargeSFX", e.transform, 2f);
         vir.puffFX = Particles("puffFX", e.transform, false);
@@ -289,10 +301,10 @@ public static class SolarPrefabs
     // Rigidbody, collider, GravityBody, EMain, the type's script and EFXHitFlash; tag and layer Enemy; a crash sound, a model.
     static EMain Enemy<T>(string key, int size, float radius, float mass, float shield, int score, string explode) where T : MonoBehaviour
     {
-        GameObject go = Prefab(key, size, "Enemy", "Enemy", typeof(Rigidbody), typeof(SphereCollider), typeof(GravityBody), typeof(EMain), typeof(T), typeof(EFXHitFlash));
+        GameObject go = Prefab(key, size, "Enemy", "Enemy", typeof(Rigidbody), typeof(SphereCollider), typeof(GravityBody), typeof(EMain), typeof(T),
+            typeof(EFXHitFlash));
         Body(go, mass, 2f, 5f, radius, false);
         EMain e = go.GetComponent<EMain>();
-        e.enemyType = key;
         e.shieldStart = e.shield = shield;
         e.scoreReward = score;
         e.colDmg = Mathf.Clamp(mass, 4f, 20f);
@@ -352,7 +364,7 @@ public static class SolarPrefabs
         return ring;
     }
 
-    // ---- effects: particles, a sound sequence, then back to the pool ----
+    //Effects: particles, a sound sequence, then back to the pool
     static void Effects()
     {
         Fx("FXPBomb", 3, 1.5f, 1f);
@@ -380,19 +392,20 @@ public static class SolarPrefabs
         FXSeq01 seq = go.AddComponent<FXSeq01>();
         seq.seqAS = go.AddComponent<AudioSource>();
         seq.seqAS.playOnAwake = false;
-        seq.seqAC = new[] { GameScenes.Clip(key + "0", soundLength), GameScenes.Clip(key + "1", soundLength) };
+        seq.seqAC = new[] { Clip(key + "0", soundLength), Clip(key + "1", soundLength) };
         seq.deactivateDelay = deactivateDelay;
     }
 
-    // ---- the small kit ----
+    //Prefab kit
     // An inactive template under the holder, pooled under its key (components added once it is inactive, so nothing wakes).
     static GameObject Prefab(string key, int size, string tag, string layer, params Type[] components)
     {
-        GameObject go = GameScenes.Obj(key, holder);
+        GameObject go = Obj(key, holder);
         go.SetActive(false);
         go.tag = tag;
         if (layer != null) go.layer = LayerMask.NameToLayer(layer);
-        foreach (Type t in components) go.AddComponent(t);
+        foreach (Type t in components)
+            go.AddComponent(t);
         pools.Add(new ObjectPooler.Pool { key = key, prefab = go, size = size });
         return go;
     }
@@ -400,24 +413,19 @@ public static class SolarPrefabs
     static void Body(GameObject go, float mass, float drag, float angularDrag, float radius, bool trigger)
     {
         Rigidbody rb = go.GetComponent<Rigidbody>();
-        rb.mass = mass; rb.drag = drag; rb.angularDrag = angularDrag;
+        rb.mass = mass;
+        rb.drag = drag;
+        rb.angularDrag = angularDrag;
         SphereCollider col = go.GetComponent<SphereCollider>();
-        col.radius = radius; col.isTrigger = trigger;
-    }
-
-    static Transform Part(string name, Transform parent, float x, float y, float z, float pitch = 0f, float yaw = 0f)
-    {
-        Transform t = GameScenes.Obj(name, parent).transform;
-        t.localPosition = new Vector3(x, y, z);
-        t.localRotation = Quaternion.Euler(pitch, yaw, 0f);
-        return t;
+        col.radius = radius;
+        col.isTrigger = trigger;
     }
 
     // Placeholder art: a renderer with a blank material, of a size.
     static Renderer Model(string name, Transform parent, float size, float x = 0f, float y = 0f)
     {
-        MeshRenderer r = GameScenes.Add<MeshRenderer>(name, parent);
-        r.material = GameScenes.Mat();
+        MeshRenderer r = Add<MeshRenderer>(name, parent);
+        r.material = Mat();
         r.transform.localPosition = new Vector3(x, y, 0f);
         r.transform.localScale = Vector3.one * size;
         return r;
@@ -425,20 +433,11 @@ public static class SolarPrefabs
 
     static ParticleSystem Particles(string name, Transform parent, bool loop)
     {
-        ParticleSystem ps = GameScenes.Add<ParticleSystem>(name, parent);
+        ParticleSystem ps = Add<ParticleSystem>(name, parent);
         var main = ps.main;
         main.loop = loop;
         main.duration = 1f;
         main.startLifetime = 1f;
         return ps;
-    }
-
-    static AudioSource Sound(string name, Transform parent, float seconds, bool loop = false)
-    {
-        AudioSource a = GameScenes.Add<AudioSource>(name, parent);
-        a.clip = GameScenes.Clip(name, seconds);
-        a.loop = loop;
-        a.playOnAwake = loop;
-        return a;
     }
 }

@@ -63,7 +63,7 @@ public class Comet : MonoBehaviour
         trailFX.SetActive(true);
         spawnFX.SetActive(false);
         
-        spawnFX.GetComponentInChildren<AudioSource>(true).volume = Mathf.Lerp(0.5f, 1, Mathf.InverseLerp(1, 5, scale));
+        spawnFX.GetComponentInChildren<AudioSource>().volume = Mathf.Lerp(0.5f, 1, Mathf.InverseLerp(1, 5, scale));
         asEngine.Play();
         airEnemyTrigger.SetActive(isAirEnemy);
     }
