@@ -18,11 +18,11 @@ public class InputSettings
         {""name"": ""Roll"", ""type"": ""Value"", ""id"": ""6a1dfbeb-3733-4fcf-a497-7908934b482e""},
         {""name"": ""MoveZ"", ""type"": ""Value"", ""id"": ""ff171592-def5-4b36-9537-dad4fc557fa6""},
         {""name"": ""MoveX"", ""type"": ""Value"", ""id"": ""1da77911-ffda-46c2-9847-9e49b32d6576""},
-        {""name"": ""Jump"", ""type"": ""Button"", ""id"": ""acaab518-1bf1-409c-842f-37b4afc07d70""},
-        {""name"": ""Boost"", ""type"": ""Button"", ""id"": ""3cb82ac8-0538-498b-a4a5-389f02927b70""},
-        {""name"": ""Fire1"", ""type"": ""Button"", ""id"": ""62aa1477-2520-4cb7-8949-99566d66e026""},
+        {""name"": ""Jump"", ""type"": ""PassThrough"", ""id"": ""acaab518-1bf1-409c-842f-37b4afc07d70""},
+        {""name"": ""Boost"", ""type"": ""PassThrough"", ""id"": ""3cb82ac8-0538-498b-a4a5-389f02927b70""},
+        {""name"": ""Fire1"", ""type"": ""PassThrough"", ""id"": ""62aa1477-2520-4cb7-8949-99566d66e026""},
         {""name"": ""Fire2"", ""type"": ""Button"", ""id"": ""47e1f060-5e5c-4e43-b459-c346cb3306a8""},
-        {""name"": ""Fire3"", ""type"": ""Button"", ""id"": ""ac56aa12-0a10-4acf-ae77-1039d203a7b2""},
+        {""name"": ""Fire3"", ""type"": ""PassThrough"", ""id"": ""ac56aa12-0a10-4acf-ae77-1039d203a7b2""},
         {""name"": ""Break"", ""type"": ""Button"", ""id"": ""2bfe0acb-86f5-411f-8495-d42a2a23d5f3""}
       ],
       ""bindings"": [

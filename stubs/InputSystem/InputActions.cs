@@ -72,9 +72,6 @@ namespace UnityEngine.InputSystem
             if (map == null && throwIfNotFound) throw new ArgumentException("No action map '" + nameOrId + "' in '" + name + "'");
             return map;
         }
-
-        public void Enable() { foreach (var m in m_Maps) m.Enable(); }
-        public void Disable() { foreach (var m in m_Maps) m.Disable(); }
     }
 
     public sealed class InputActionMap
@@ -86,7 +83,6 @@ namespace UnityEngine.InputSystem
         public Guid id { get; internal set; }
         public InputActionAsset asset { get; internal set; }
         public bool enabled { get; private set; }
-        public ReadOnlyArray<InputAction> actions => new ReadOnlyArray<InputAction>(m_Actions);
         public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(m_Bindings);
         public InputAction this[string actionNameOrId] => FindAction(actionNameOrId, true);
 
@@ -105,15 +101,19 @@ namespace UnityEngine.InputSystem
             foreach (var a in m_Actions) a.Reset(true);
         }
 
+        // disabling cancels what is in progress; a canceled Value action reaches PlayerInput at once
         public void Disable()
         {
             if (!enabled) return;
             enabled = false;
             InputSystem.s_EnabledMaps.Remove(this);
-            foreach (var a in m_Actions) a.Reset(false);
+            foreach (var a in m_Actions)
+            {
+                bool cancel = a.type == InputActionType.Value && InputAction.Mag(a.m_Value) > 0f;
+                a.Reset(false);
+                if (cancel) foreach (var pi in PlayerInput.s_All.ToArray()) pi.Message(this, a);
+            }
         }
-
-        public override string ToString() => name;
     }
 
     public sealed class InputAction
@@ -127,7 +127,8 @@ namespace UnityEngine.InputSystem
         public InputActionType type { get; internal set; }
         public InputActionMap actionMap { get; internal set; }
         public bool enabled => actionMap.enabled;
-        public bool triggered { get; private set; }
+        public bool triggered { get; private set; } // performed this frame
+        internal bool m_Canceled;                    // a Value action back to zero this frame
         public ReadOnlyArray<InputBinding> bindings =>
             new ReadOnlyArray<InputBinding>(Array.ConvertAll(m_BindingIdx, i => actionMap.m_Bindings[i]));
 
@@ -135,17 +136,21 @@ namespace UnityEngine.InputSystem
 
         internal bool Is(string nameOrId) => string.Equals(name, nameOrId, StringComparison.OrdinalIgnoreCase) || id.ToString() == nameOrId;
 
-        // on enable a button starts from what is held now (Unity does no initial state check for buttons), a value from zero
+        // on enable a Button or PassThrough starts from what is held now (Unity checks the initial state of Value actions only), a Value from zero
         internal void Reset(bool enabling)
         {
-            triggered = false;
-            m_Value = enabling && type == InputActionType.Button ? Compute(out m_IsVector) : default;
+            triggered = m_Canceled = false;
+            m_Value = enabling && type != InputActionType.Value ? Compute(out m_IsVector) : default;
         }
 
+        // performed: a Button when pressed (press point 0.5), a PassThrough on each change, a Value on each change while actuated
         internal void Tick()
         {
             Vector2 v = Compute(out m_IsVector);
-            triggered = Mag(m_Value) == 0f && Mag(v) > 0f;
+            bool changed = v.x != m_Value.x || v.y != m_Value.y;
+            triggered = type == InputActionType.Button ? Mag(m_Value) < 0.5f && Mag(v) >= 0.5f
+                : changed && (type == InputActionType.PassThrough || Mag(v) > 0f);
+            m_Canceled = type == InputActionType.Value && changed && Mag(v) == 0f;
             m_Value = v;
         }
 
@@ -175,8 +180,6 @@ namespace UnityEngine.InputSystem
         }
 
         internal static float Mag(Vector2 v) => (float)Math.Sqrt(v.x * v.x + v.y * v.y);
-
-        public override string ToString() => actionMap.name + "/" + name;
     }
 
     public class InputActionReference : ScriptableObject

@@ -11,7 +11,6 @@ namespace UnityEngine.InputSystem
         InputActionAsset m_Actions;
         string m_DefaultActionMap = "Player";
         [NonSerialized] InputActionMap m_CurrentActionMap;
-        [NonSerialized] Dictionary<InputAction, Vector2> m_Sent = new Dictionary<InputAction, Vector2>();
 
         public InputActionAsset actions
         {
@@ -27,7 +26,6 @@ namespace UnityEngine.InputSystem
 
         void OnEnable()
         {
-            m_Sent.Clear();
             if (m_CurrentActionMap == null && m_Actions != null) m_CurrentActionMap = m_Actions.FindActionMap(m_DefaultActionMap);
             m_CurrentActionMap?.Enable();
             s_All.Add(this);
@@ -39,19 +37,18 @@ namespace UnityEngine.InputSystem
             m_CurrentActionMap?.Disable();
         }
 
-        // sends On<Action>(InputValue) to this object for each action whose value changed (a disabled action reads zero)
+        // as Unity's SendMessages: On<Action>(InputValue) for each action performed this frame, or a Value action canceled
         internal void Send()
         {
             if (m_CurrentActionMap == null || !isActiveAndEnabled) return;
             foreach (var a in m_CurrentActionMap.m_Actions)
-            {
-                Vector2 v = a.enabled ? a.m_Value : default;
-                m_Sent.TryGetValue(a, out Vector2 last);
-                if (v.x == last.x && v.y == last.y) continue;
-                m_Sent[a] = v;
-                gameObject.SendMessage("On" + a.name, new InputValue(v, a.m_IsVector));
-                if (!isActiveAndEnabled) return;
-            }
+                if ((a.triggered || a.m_Canceled) && !Message(m_CurrentActionMap, a)) return;
+        }
+
+        internal bool Message(InputActionMap map, InputAction a)
+        {
+            if (map == m_CurrentActionMap) gameObject.SendMessage("On" + a.name, new InputValue(a.m_Value, a.m_IsVector));
+            return isActiveAndEnabled;
         }
     }
 }

@@ -37,8 +37,8 @@ namespace UnityEngine
                 fixedTime += fixedDeltaTime;
                 time = fixedTime; deltaTime = fixedDeltaTime;
                 Engine.Each("FixedUpdate");
+                Physics.Simulate(fixedDeltaTime); // then its trigger and collision messages
                 Engine.RunRoutines(Engine.Wait.Fixed);
-                Physics.Simulate(fixedDeltaTime);
             }
             frameTime += scaled;
             time = frameTime; deltaTime = scaled;
