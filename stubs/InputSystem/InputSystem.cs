@@ -85,13 +85,9 @@ namespace UnityEngine.InputSystem
         internal void RaiseText(char ch) => onTextInput?.Invoke(ch);
     }
 
-    public class Mouse : InputDevice { public static Mouse current { get; } = new Mouse(); }
-
-    public class Gamepad : InputDevice { public static Gamepad current { get; } = new Gamepad(); }
-
     public static class InputControlPath
     {
-        [Flags] public enum HumanReadableStringOptions { None = 0, OmitDevice = 1 << 1, UseShortNames = 1 << 2 }
+        [Flags] public enum HumanReadableStringOptions { None = 0, OmitDevice = 1 << 1 }
 
         public static string ToHumanReadableString(string path, HumanReadableStringOptions options = HumanReadableStringOptions.None)
         {

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-    public enum AudioSourceCurveType { CustomRolloff, SpatialBlend, ReverbZoneMix, Spread }
+    public enum AudioRolloffMode { Logarithmic, Custom = 2 }
+    public enum AudioSourceCurveType { CustomRolloff }
 
     public sealed class AudioClip : Object
     {

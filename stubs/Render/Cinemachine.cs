@@ -70,7 +70,6 @@ namespace Cinemachine
 
     public class CinemachineImpulseSource : MonoBehaviour
     {
-        public void GenerateImpulse() => GenerateImpulse(Vector3.down);
         public void GenerateImpulse(Vector3 velocity) { }
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
         readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
         internal Renderer owner;
         public Shader shader { get; set; }
-        public Material() { name = "New Material"; } // stand-in: Unity has no parameterless ctor; for scene builders
         public Material(Shader shader) { this.shader = shader; name = ""; }
         public Material(Material source) { shader = source.shader; name = source.name; _floats = new Dictionary<string, float>(source._floats); }
         public void SetFloat(string name, float value) => _floats[name] = value;
@@ -30,7 +29,6 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         internal Dictionary<string, object> values = new Dictionary<string, object>();
-        public void Clear() => values.Clear();
         public void SetFloatArray(string name, float[] values) => this.values[name] = values.Clone();
         public void SetVectorArray(string name, Vector4[] values) => this.values[name] = values.Clone();
         public float[] GetFloatArray(string name) => values.TryGetValue(name, out var v) && v is float[] f ? (float[])f.Clone() : null;

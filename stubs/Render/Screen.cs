@@ -5,15 +5,14 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, Windowed = 3 }
+    public enum CursorLockMode { None, Locked }
 
     public struct Resolution
     {
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
     public static class Screen

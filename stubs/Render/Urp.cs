@@ -16,12 +16,6 @@ namespace UnityEngine.Rendering
         protected T m_Value;
         public VolumeParameter(T value, bool overrideState) { m_Value = value; this.overrideState = overrideState; }
         public virtual T value { get => m_Value; set => m_Value = value; }
-        public void Override(T x) { overrideState = true; value = x; }
-    }
-
-    public class FloatParameter : VolumeParameter<float>
-    {
-        public FloatParameter(float value, bool overrideState = false) : base(value, overrideState) { }
     }
 
     public class MinFloatParameter : VolumeParameter<float>
@@ -50,10 +44,7 @@ namespace UnityEngine.Rendering
         public Vector4Parameter(Vector4 value, bool overrideState = false) : base(value, overrideState) { }
     }
 
-    public class VolumeComponent : ScriptableObject
-    {
-        public bool active = true;
-    }
+    public class VolumeComponent : ScriptableObject { }
 
     public sealed class VolumeProfile : ScriptableObject
     {
@@ -94,7 +85,6 @@ namespace UnityEngine.Rendering.Universal
     public sealed class LiftGammaGain : VolumeComponent
     {
         public Vector4Parameter gamma = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
-        public Vector4Parameter gain = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
     }
 
     public sealed class ColorAdjustments : VolumeComponent

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
         readonly List<Delegate> calls = new List<Delegate>();
 
         protected void Add(Delegate call) { if (call != null) calls.Add(call); }
-        protected void Remove(Delegate call) { calls.RemoveAll(d => d.Equals(call)); }
         protected Delegate[] Snapshot() { return calls.ToArray(); }
     }
 
@@ -20,7 +19,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (UnityAction a in Snapshot()) a(); }
     }
 
@@ -28,7 +26,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Snapshot()) a(arg0); }
     }
 }

@@ -23,7 +23,6 @@ namespace TMPro
         public class OptionData
         {
             [SerializeField] string m_Text;
-            public OptionData() { }
             public OptionData(string text) { m_Text = text; }
             public string text { get { return m_Text; } set { m_Text = value; } }
         }
@@ -34,7 +33,6 @@ namespace TMPro
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         public TMP_Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-        public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         // As Unity: ignored while there are no options, else clamped to an option's index.

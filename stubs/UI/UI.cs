@@ -25,11 +25,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_Interactable = true;
         public virtual bool IsInteractable() { return m_Interactable; }
-
-        public virtual void Select()
-        {
-            if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
-        }
     }
 
     public class Button : Selectable, ISubmitHandler

@@ -61,7 +61,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Engine.Wait wait;
         internal int readyFrame;
@@ -181,10 +180,10 @@ namespace UnityEngine
             routines.RemoveAll(r => owners.Contains(r.owner));
         }
 
-        internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null || !owner.gameObject.activeInHierarchy) return null;
-            var co = new Coroutine { owner = owner, root = routine, method = method };
+            var co = new Coroutine { owner = owner, root = routine };
             co.stack.Push(routine);
             routines.Add(co);
             Advance(co);

@@ -18,7 +18,6 @@ namespace UnityEngine
         public Vector3 centerOfMass { get; set; }
         [field: NonSerialized] public Vector3 velocity { get; set; }
         [field: NonSerialized] public Vector3 angularVelocity { get; set; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
         // accumulated until the next step: accelerations (per second) and instant velocity changes
