@@ -55,8 +55,8 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.InputSystem.UI
 {
+    // MenuSubHandler names this namespace.
     public class InputSystemUIInputModule : MonoBehaviour
     {
-        public InputActionAsset actionsAsset { get; set; }
     }
 }
