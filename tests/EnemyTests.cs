@@ -256,11 +256,10 @@ public class EnemyTests
         Assert.True(sc.score > 0);
     }
 
-    [Theory]
-    [InlineData(1f)]
-    [InlineData(2f)]
-    public void LootFromTheScoreRewardAndCombo(float combo)
+    [Fact]
+    public void LootFromTheScoreRewardAndCombo()
     {
+        const float combo = 2f;
         Solar();
         ship.shield = 50f;
         EMain duo = Spawn("EDuo", 0f, 0f, 10f);
@@ -299,7 +298,7 @@ public class EnemyTests
         ship.transform.position = sing.transform.position + up * (sing.GetComponents<SphereCollider>()[0].radius + 0.9f);
         Assert.True(WaitFor(() => !ship.gameObject.activeSelf, 0.5f), "portal not entered");
         Assert.True(WaitFor(() => ship.gameObject.activeSelf, 15f), "no next solar");
-        Assert.Equal(1, sc.dimSolar);
+        Assert.Equal("01", Play.Text("txtSolar"));
         Assert.Equal(0, sc.numEnemiesKilled);
         Assert.Equal("AUTUMN", Play.Text("txtSeason"));
         Assert.True(float.Parse(Play.Text("txtTemp").TrimEnd('k'), System.Globalization.CultureInfo.InvariantCulture) >

@@ -38,14 +38,6 @@ public class MenuTests
         Play.Wait(0.05f);
     }
 
-    static void Key(string path)
-    {
-        Play.Press(path);
-        Play.Wait(0.05f);
-        Play.Release(path);
-        Play.Wait(0.05f);
-    }
-
     static void OpenControls()
     {
         Play.Click("BtnStartControlsMenu");
@@ -56,7 +48,7 @@ public class MenuTests
     {
         Play.Click("BtnRemap_" + name);
         Play.Wait(0.3f);
-        Key(control);
+        Play.Hold(control);
     }
 
     [Fact]
@@ -75,12 +67,12 @@ public class MenuTests
         Restart();
         Assert.False(Shown("txtFirstPlay"));
         Assert.True(Play.Find<MenuMain>("Menu")._MStart.activeSelf);
-        Play.Click("BtnStartGame_winter");
+        Play.Click("BtnStartGame_dimensions");
         Play.Wait(0.5f);
         Assert.Equal("menu", SceneManager.GetActiveScene().name);
         Play.Wait(0.7f);
         Assert.Equal("solar", SceneManager.GetActiveScene().name);
-        Assert.Equal((0, 3, 3), (GS._GameMode, GS._Season, GS.mLastHSTable));
+        Assert.Equal((1, 4), (GS._GameMode, GS.mLastHSTable));
     }
 
     [Fact]
@@ -126,6 +118,7 @@ public class MenuTests
         Play.Click("BtnEndOptionsMenu");
         OpenControls();
         Play.Find<Slider>("slSens_MoveX_pad").value = 15;
+        Rebind("Jump_kb", "<Keyboard>/j");
         Play.Click("BtnEndControlsMenu");
 
         Restart();
@@ -136,6 +129,10 @@ public class MenuTests
         Play.Wait(0.05f);
         Assert.Equal(1.5f, Action("MoveX").ReadValue<float>(), 3);
         Play.Release("<Gamepad>/leftStick/x");
+        Play.Press("<Keyboard>/j");
+        Play.Wait(0.05f);
+        Assert.Equal(1f, Action("Jump").ReadValue<float>());
+        Play.Release("<Keyboard>/j");
     }
 
     [Fact]
@@ -229,7 +226,7 @@ public class MenuTests
         InputSystem.SetControl("<Mouse>/scroll", 0f, 0f);
         Assert.Equal(8f / 22f + 0.2f, options.normalizedPosition.y, 2);
 
-        Key("<Keyboard>/escape");
+        Play.Hold("<Keyboard>/escape");
         Assert.True(File.Exists(DataFile("SGen.dat")));
         GameObject controlsBtn = Play.Find<Button>("BtnStartControlsMenu").gameObject;
         EventSystem.current.SetSelectedGameObject(controlsBtn);
@@ -240,7 +237,7 @@ public class MenuTests
         InputSystem.SetControl("<Gamepad>/leftStick", 0f, 0f);
         Assert.InRange(controls.normalizedPosition.y, 0.6f, 0.8f);
 
-        Key("<Keyboard>/escape");
+        Play.Hold("<Keyboard>/escape");
         Assert.False(controls.gameObject.activeInHierarchy);
         Assert.Same(controlsBtn, EventSystem.current.currentSelectedGameObject);
     }
@@ -315,16 +312,22 @@ public class MenuTests
         Assert.Contains(">005<", Play.Text("solars_0"));
     }
 
+    // Broken files at the next start: settings and controls as shipped, fresh high-score tables.
     [Fact]
-    public void BrokenControlsFileLeavesTheBindingsAlone()
+    public void BrokenFilesLeaveTheDefaultsAndMakeFreshTables()
     {
         Play.Load("menu");
+        File.WriteAllText(DataFile("SGen.dat"), "not json");
         File.WriteAllText(DataFile("SCtrl.dat"), "{\"bindingList\":[{\"id\":\"455c4538");
+        File.WriteAllText(DataFile("HiScore.dat"), "{ broken");
         Restart();
-        Assert.All(GameScenes.InputActions.FindActionMap("Player").bindings, b => Assert.Null(b.overridePath));
+        Assert.StartsWith("Welcome", Play.Text("txtFirstPlay"));
         Play.Press("<Keyboard>/space");
         Play.Wait(0.05f);
         Assert.Equal(1f, Action("Jump").ReadValue<float>());
         Play.Release("<Keyboard>/space");
+        Play.Click("BtnStartHighscoreMenu");
+        Play.Find<TMP_Dropdown>("mode").value = 4;
+        Assert.Contains(">96<", Play.Text("scores_0"));
     }
 }

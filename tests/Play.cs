@@ -38,6 +38,15 @@ static class Play
     public static void Press(string path) => InputSystem.SetControl(path, 1f);
     public static void Release(string path) => InputSystem.SetControl(path, 0f);
 
+    // Keeps a control pressed for that long, then lets it go.
+    public static void Hold(string path, float seconds = 0.05f)
+    {
+        Press(path);
+        Wait(seconds);
+        Release(path);
+        Wait(0.05f);
+    }
+
     public static T Find<T>(string name) where T : Component =>
         UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name) ?? throw new ArgumentException("no active " + typeof(T).Name + " " + name);
 

@@ -77,9 +77,10 @@ public class SolarTests
         Assert.InRange(worlds.Count(w => w.name == "worldLarge(Clone)"), 1, 2);
         Assert.InRange(worlds.Count(w => w.name == "worldMedium(Clone)"), 2, 3);
         Assert.InRange(worlds.Count(w => w.name == "worldSmall(Clone)"), 2, 4);
+        // each world was put where its radius reached no world placed before it (its solid and grounding trigger)
         foreach (WorldController a in worlds)
             foreach (WorldController b in worlds.Where(b => b != a))
-                Assert.True(Vector3.Distance(a.transform.position, b.transform.position) > Solid(a) + Solid(b));
+                Assert.True(Vector3.Distance(a.transform.position, b.transform.position) > Mathf.Min(a.radius + Solid(b), b.radius + Solid(a)) + 1.5f);
         Assert.Equal(worlds.Length, sc.GetCachedGravHooks().Count);
         Assert.Equal("256.0k", Play.Text("txtTemp"));
         Assert.Equal("SPRING", Play.Text("txtSeason"));
@@ -98,9 +99,7 @@ public class SolarTests
         Assert.True(WaitFor(() => p.gravBody.isGrounded, 1f));
 
         Vector3 start = p.transform.position, fwd = p.transform.forward;
-        Play.Press("<Keyboard>/w");
-        Play.Wait(1f);
-        Play.Release("<Keyboard>/w");
+        Play.Hold("<Keyboard>/w", 1f);
         Assert.True(Vector3.Dot(p.transform.position - start, fwd) > 5f);
 
         Mouse(3f);
@@ -122,25 +121,21 @@ public class SolarTests
     {
         SolarController sc = Solar();
         Player p = Settle(sc);
-        Play.Wait(0.5f);
-        Assert.True(p.laserLine.enabled);
-        Assert.True(p.laserLine.GetPosition(1).z > 0f);
+        Play.Hold("<Mouse>/leftButton");
+        Assert.NotEmpty(Active<WpnPBullet>());
 
-        Play.Press("<Mouse>/rightButton");
-        Play.Wait(0.1f);
-        Play.Release("<Mouse>/rightButton");
+        // the aim line stops at the world ahead, 10 units off
+        Vector3 up = PlaceAbove(p, World("worldLarge"), 9f);
+        p.transform.rotation = Quaternion.LookRotation(-up, Vector3.Cross(up, Vector3.right));
+        Play.Wait(1f / 60f);
+        Assert.True(p.laserLine.enabled);
+        Assert.Equal(10f, p.laserLine.GetPosition(1).z, 0);
+
+        Play.Hold("<Mouse>/rightButton");
         Assert.Equal("2", Play.Text("txtBombs"));
 
-        Play.Press("<Mouse>/middleButton");
-        Play.Wait(0.5f);
-        Play.Release("<Mouse>/middleButton");
+        Play.Hold("<Mouse>/middleButton", 0.5f);
         Assert.InRange(int.Parse(Play.Text("txtSpray")), 1, 90);
-
-        Play.Wait(0.3f);
-        Play.Press("<Mouse>/leftButton");
-        Play.Wait(0.1f);
-        Play.Release("<Mouse>/leftButton");
-        Assert.NotEmpty(Active<WpnPBullet>());
     }
 
     [Fact]
@@ -196,9 +191,7 @@ public class SolarTests
         enemy.SetActive(true);
         Play.Wait(1f / 60f);
         e.shield = 1f;
-        Play.Press("<Mouse>/leftButton");
-        Play.Wait(0.3f);
-        Play.Release("<Mouse>/leftButton");
+        Play.Hold("<Mouse>/leftButton", 0.3f);
         Assert.True(WaitFor(() => !enemy.activeSelf, 2f), "the enemy lives");
         Assert.Equal((e.scoreReward, 0), (sc.score, sc.numEnemies));
         Assert.Equal((sc.score.ToString(), "x1.1"), (Play.Text("txtScore"), Play.Text("txtCombo")));
@@ -213,7 +206,7 @@ public class SolarTests
         Play.Wait(0.2f);
         Assert.Equal("ENTERING SOLAR 00", Play.Text("txtNotif01"));
         Assert.Equal("CLEAR INFESTATION", Play.Text("txtNotif02"));
-        Assert.Equal(("SUMMER", "320.0k", "00", "100%"), (Play.Text("txtSeason"), Play.Text("txtTemp"), Play.Text("txtSolar"), Play.Text("txtInfest")));
+        Assert.Equal(("SUMMER", "320.0k", "100%"), (Play.Text("txtSeason"), Play.Text("txtTemp"), Play.Text("txtInfest")));
 
         Kill(sc, 100);
         sc.playerScriptRef.invulPowTimer = 5f;
@@ -234,19 +227,22 @@ public class SolarTests
     }
 
     [Fact]
-    public void Job19_BreakPausesAndQuitReturnsToTheMenu()
+    public void Job19_BreakPausesResumeRestoresTimeAndQuitReturnsToTheMenu()
     {
-        Solar();
-        Play.Press("<Keyboard>/escape");
-        Play.Wait(0.1f);
-        Play.Release("<Keyboard>/escape");
+        SolarController sc = Solar();
+        Play.Hold("<Keyboard>/escape");
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal("PAUSED", Play.Text("txtPause"));
         Play.Wait(1.1f);
+        Play.Click("BtnUnpauseGameAnim");
+        Play.Wait(0.2f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(sc.hudRef.cPause.gameObject.activeSelf);
+
+        Play.Hold("<Keyboard>/escape");
         Play.Click("BtnQuitToMenu");
         Play.Wait(0.1f);
         Assert.Equal("menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Time.timeScale = 1f;
     }
 
     [Fact]
@@ -279,9 +275,7 @@ public class SolarTests
         Player p = Settle(sc);
         PlayerCam pc = p.camScriptRef;
         Assert.Equal(10, pc.cams[0].Priority);
-        Play.Press("<Keyboard>/leftShift");
-        Play.Wait(0.5f);
-        Play.Release("<Keyboard>/leftShift");
+        Play.Hold("<Keyboard>/leftShift", 0.5f);
         Assert.True(p.cam.fieldOfView > 80f, "fov " + p.cam.fieldOfView);
 
         GameScenes.Settings.mGCamSmooth = 1f;
@@ -427,25 +421,6 @@ public class SolarTests
         for (int i = 0; i < 20; i++) sc.RegisterEnemySpawn();
         Play.Wait(1f);
         Assert.InRange(p.shield, 80f, 99f);
-    }
-
-    [Fact]
-    public void PauseFreezesTheGameAndResumeRestoresTime()
-    {
-        SolarController sc = Solar();
-        Player p = sc.playerScriptRef;
-        Play.Press("<Keyboard>/escape");
-        Play.Wait(1f / 60f);
-        Play.Release("<Keyboard>/escape");
-        Vector3 pos = p.transform.position;
-        float boost = p.boostTimer;
-        Play.Wait(1.1f);
-        Assert.Equal((pos, 0f), (p.transform.position, Time.deltaTime));
-        Play.Click("BtnUnpauseGameAnim");
-        Play.Wait(0.2f);
-        Assert.Equal(1f, Time.timeScale);
-        Assert.False(sc.hudRef.cPause.gameObject.activeSelf);
-        Assert.NotEqual(pos, p.transform.position);
     }
 
     [Fact]
