@@ -123,6 +123,11 @@ public class SolarTests
         Player p = Settle(sc);
         Play.Hold("<Mouse>/leftButton");
         Assert.NotEmpty(Active<WpnPBullet>());
+        // released, it stops firing
+        Play.Wait(0.5f);
+        WpnPBullet[] shot = Active<WpnPBullet>();
+        Play.Wait(0.5f);
+        Assert.Empty(Active<WpnPBullet>().Except(shot));
 
         // the aim line stops at the world ahead, 10 units off
         Vector3 up = PlaceAbove(p, World("worldLarge"), 9f);
