@@ -380,17 +380,17 @@ public class EnemyTests
         Assert.Equal(1.5f, bloom.intensity.value, 3);
         Assert.Equal(0.55f, bloom.scatter.value, 3);
 
-        // realistic rolloff: full to a quarter of the way, then down to nothing at the max distance
+        // realistic rolloff: full to a quarter of the way, then down to nothing at the max distance (keys in 0..1 of it)
         AudioSource a = GameScenes.Add<AudioSource>("rolloff", null);
         a.minDistance = 1f;
         a.maxDistance = 101f;
         a.RealisticRolloff();
         AnimationCurve curve = a.GetCustomCurve(AudioSourceCurveType.CustomRolloff);
         Assert.Equal(AudioRolloffMode.Custom, a.rolloffMode);
-        Assert.Equal(1f, curve.Evaluate(1f), 3);
-        Assert.Equal(0.35f, curve.Evaluate(26f), 3);
-        Assert.Equal(0f, curve.Evaluate(101f), 3);
-        Assert.True(curve.Evaluate(60f) < 0.35f && curve.Evaluate(60f) > 0f);
+        Assert.Equal(1f, curve.Evaluate(1f / 101f), 3);
+        Assert.Equal(0.35f, curve.Evaluate(26f / 101f), 3);
+        Assert.Equal(0f, curve.Evaluate(1f), 3);
+        Assert.True(curve.Evaluate(60f / 101f) < 0.35f && curve.Evaluate(60f / 101f) > 0f);
         Assert.Equal(0f, a.dopplerLevel);
         Assert.Equal(60f, a.spread);
     }

@@ -180,6 +180,8 @@ public class SolarTests
         Assert.False(sc.hudRef.cGameOver.gameObject.activeSelf);
         Play.Wait(4f);
         Assert.True(sc.hudRef.cGameOver.gameObject.activeSelf);
+        p.PlayerSetDefaults(true);
+        Assert.True(p.camScriptRef.GetComponent<CinemachineBrain>().enabled);
     }
 
     [Fact]

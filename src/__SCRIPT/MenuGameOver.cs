@@ -54,7 +54,7 @@ public class MenuGameOver : MonoBehaviour
 
     private void OnEnable()
     {
-        _input = new InputSettings();
+        if (_input == null) _input = new InputSettings();
         _input.HiScoreInput.Enable();
 
         isHiScoreEntry = false;

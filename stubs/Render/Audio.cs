@@ -69,8 +69,10 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixer : ScriptableObject
+    public class AudioMixer : Object
     {
+        // stand-in: Unity makes a mixer only from an asset; here the start makes one.
+        public AudioMixer() { }
         readonly Dictionary<string, float> _params = new Dictionary<string, float>();
         public bool SetFloat(string name, float value) { _params[name] = value; return true; }
         public bool GetFloat(string name, out float value) => _params.TryGetValue(name, out value);

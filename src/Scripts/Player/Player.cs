@@ -712,7 +712,7 @@ public class Player : MonoBehaviour
             }
         }
 
-        DoBlastImpulse(transform.forward, 100f);
+        DoBlastImpulse(transform.position + transform.forward, 100f);
         gameObject.SetActive(false);
         hudRef.InvokeGameOverMenu();
         SolarController.SharedInstance.musPlrRef.Stop(12f);
@@ -737,7 +737,7 @@ public class Player : MonoBehaviour
     }
 
     public void DoBlastImpulse(Vector3 pos, float strength) {
-        blastImpuse.GenerateImpulse(transform.InverseTransformPoint(pos - transform.position).normalized * strength);
+        blastImpuse.GenerateImpulse(transform.InverseTransformDirection(pos - transform.position).normalized * strength);
     }
 
     public void DoPowFX(int type) {

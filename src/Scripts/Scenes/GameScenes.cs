@@ -33,7 +33,7 @@ public static class GameScenes
         {
             if (settings) return settings;
             settings = ScriptableObject.CreateInstance<GameSettings>();
-            settings.a_Mixer = ScriptableObject.CreateInstance<AudioMixer>();
+            settings.a_Mixer = new AudioMixer();
             settings.PostFXProfile = ScriptableObject.CreateInstance<VolumeProfile>();
             settings.PostFXProfile.Add<Bloom>();
             settings.PostFXProfile.Add<LiftGammaGain>();

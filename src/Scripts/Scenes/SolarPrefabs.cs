@@ -197,6 +197,7 @@ public static class SolarPrefabs
         EHub hub = e.GetComponent<EHub>();
         hub.creepSpawnCfg01 = Ring("creepSpawnCfg01_", e.transform, 8, 7f, 2f, 0f, -10f);
         hub.creepSpawnCfg02 = Ring("creepSpawnCfg02_", e.transform, 8, 7f, 4f, 22.5f, -30f);
+        hub.creepSpawnCfg03 = Ring("creepSpawnCfg03_", e.transform, 12, 7f, 3f, 15f, -20f);
         hub.asSpawn = Sound("asSpawn", e.transform, 0.3f);
         hub.wpnSpawn = Part("wpnSpawn", e.transform, 0f, 5f, 0f, -90f, 0f);
         hub.rotator = Model("rotator", e.transform, 3f, 0f, 3f).gameObject;

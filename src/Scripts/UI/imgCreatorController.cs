@@ -34,7 +34,7 @@ public class imgCreatorController : MonoBehaviour
     {
         SetupMenuSolar();
 
-        _input = new InputSettings();
+        if (_input == null) _input = new InputSettings();
         _input.Player.Enable();
     }
 

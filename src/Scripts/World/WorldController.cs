@@ -161,7 +161,7 @@ public class WorldController : MonoBehaviour {
 
 							// ... For fun...
 							playerScriptRef.rb.AddExplosionForce(worldPlayerForce, playerRef.transform.position + dir, 0f, 0f, ForceMode.Impulse);
-							playerScriptRef.DoBlastImpulse(dir, worldPlayerForce / 2f);
+							playerScriptRef.DoBlastImpulse(playerRef.transform.position + dir, worldPlayerForce / 2f);
 
 							playerScriptRef.asCrash.pitch = Random.Range(0.9f, 1.2f);
 							playerScriptRef.asCrash.PlayOneShot(acInfectDmg, 1f);

@@ -21,6 +21,7 @@ public class FXSeq01 : MonoBehaviour
         if (seqAC.Length != seqDelay.Length || seqAC.Length != seqVol.Length)
         {
             this.gameObject.SetActive(false);
+            return;
         }
         StartCoroutine(seqCo());
     }

@@ -86,7 +86,7 @@ public class Comet : MonoBehaviour
             return;
         }
         
-        if (t1 >= 1)
+        if (t1 < 1)
         {
             float scaleMod = Mathf.Lerp(0, scale, t1);
             gameObject.transform.localScale = new Vector3(scaleMod, scaleMod, scaleMod);

@@ -211,7 +211,7 @@ public class SolarController : MonoBehaviour
         musPlrRef.Play(0);
     }
 
-    void OnDestoy()
+    void OnDestroy()
     {
         GSData.ApplyAllSettings();
     }
@@ -656,7 +656,7 @@ public class SolarController : MonoBehaviour
 
         temp -= tempRamp[season];
         dimTempLoss += tempRamp[season];
-        difficulty = Mathf.InverseLerp(300000, 0, temp);
+        difficulty = Mathf.InverseLerp(td0, td1, temp);
 
         hudRef.UpdateTemperature(temp / 1000.0f, seasonText[season]);
     }

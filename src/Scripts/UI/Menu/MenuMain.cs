@@ -34,7 +34,7 @@ public class MenuMain : MonoBehaviour
 		
 		PauseGame();
 		
-		_input = new InputSettings();
+		if (_input == null) _input = new InputSettings();
 		_input.UI.Enable();
 		
 		cursorTimer = 0f;
@@ -172,7 +172,7 @@ public class MenuMain : MonoBehaviour
 		
 		if (!isGamePaused) return;
 		
-		if (MMainAnimator.GetCurrentAnimatorStateInfo(0).length > MMainAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime) return;
+		if (MMainAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f) return;
 		
 		MMainAnimator.enabled = true;
 		MMainAnimator.Play("MenuMainOut", 0, 0f);
@@ -201,6 +201,8 @@ public class MenuMain : MonoBehaviour
 	
 	public void QuitToMenu ()
 	{
+		Time.timeScale = 1f;
+		
 		SceneManager.LoadScene("menu");
 	}
 	

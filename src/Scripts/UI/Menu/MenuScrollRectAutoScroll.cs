@@ -30,7 +30,7 @@ public class MenuScrollRectAutoScroll : MonoBehaviour
 	{
 		if (!scrollRect) return;
 		
-		_input = new InputSettings();
+		if (_input == null) _input = new InputSettings();
 		_input.UI.Enable();
 		
 		scrollRect.normalizedPosition = new Vector2(1, 1);
@@ -41,7 +41,7 @@ public class MenuScrollRectAutoScroll : MonoBehaviour
 	
 	void OnDisable ()
 	{
-		StopCoroutine(SmoothScroll());
+		StopAllCoroutines();
 	}
 
 	// Get scrollable items and their scroll positions

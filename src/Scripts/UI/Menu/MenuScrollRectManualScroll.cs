@@ -16,7 +16,7 @@ public class MenuScrollRectManualScroll : MonoBehaviour
 	{
 		if (!scrollRect) return;
 		
-		_input = new InputSettings();
+		if (_input == null) _input = new InputSettings();
 		_input.UI.Enable();
 		
 		scrollRect.normalizedPosition = new Vector2(1, 1);

@@ -24,7 +24,7 @@ public class MenuSubHandler : MonoBehaviour
 	{
 		if (EventSystem.current) EventSystem.current.SetSelectedGameObject(null);
 		
-		_input = new InputSettings();
+		if (_input == null) _input = new InputSettings();
 		_input.UI.Enable();
 	}
 
@@ -38,8 +38,6 @@ public class MenuSubHandler : MonoBehaviour
 
 	void OnDisable ()
 	{
-		if (EventSystem.current) EventSystem.current.SetSelectedGameObject(null);
-		
 		if (rememberLastSelect)
 		{
 			EventSystem es = GetComponent<EventSystem>();
@@ -58,5 +56,7 @@ public class MenuSubHandler : MonoBehaviour
 				}
 			}
 		}
+		
+		if (EventSystem.current) EventSystem.current.SetSelectedGameObject(null);
 	}
 }

@@ -110,7 +110,7 @@ public class MusicPlayer : MonoBehaviour
 		for (int i = acRandom.Length - 1; i > 0; i--)
 		{
 			AudioClip temp = acRandom[i];
-			int j = Random.Range(0, i);
+			int j = Random.Range(0, i + 1);
 			
 			acRandom[i] = acRandom[j];
 			

@@ -114,10 +114,7 @@ public class PlayerCam : MonoBehaviour
             cams[i].Priority = (i == camMode) ? 10 : 0;
         }
 
-        if (camMode == 2)
-        {
-            GetComponent<CinemachineBrain>().enabled = false;
-        }
+        GetComponent<CinemachineBrain>().enabled = camMode != 2;
     }
 
     private void SetGroundCamSmooth(float smooth)

@@ -38,7 +38,7 @@ public class Player_FXHitImpact : MonoBehaviour
         _hitsTimer[curHit] = 0;
 
         curHit++;
-        if (curHit >= MAX_HITS_COUNT - 1)
+        if (curHit >= MAX_HITS_COUNT)
         {
             curHit = 0;
         }

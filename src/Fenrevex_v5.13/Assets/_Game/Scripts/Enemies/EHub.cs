@@ -87,7 +87,7 @@ public class EHub : MonoBehaviour
                 spawning = true;
                 spawnTimer = 0f;
                 numSpawned = 0;
-                spawnPattern = Random.Range(0, 4);
+                spawnPattern = Random.Range(0, 5);
                 curSpawnStep = 0;
                 creepPattern = Random.Range(0, 5);
             }
