@@ -110,9 +110,9 @@ public static class SolarScene
         music.GSData = gs;
         music.asSingle = Add<AudioSource>("asSingle", music.transform);
         music.asLoop = Add<AudioSource>("asLoop", music.transform);
-        music.acSeasonIntro = new AudioClip[4];
-        music.acSeasonLoop = new AudioClip[4];
-        for (int i = 0; i < 4; i++)
+        music.acSeasonIntro = new AudioClip[seasons.Length];
+        music.acSeasonLoop = new AudioClip[seasons.Length];
+        for (int i = 0; i < seasons.Length; i++)
         {
             music.acSeasonIntro[i] = Clip("musIntro_" + seasons[i], 8f);
             music.acSeasonLoop[i] = Clip("musLoop_" + seasons[i], 40f);
@@ -130,7 +130,7 @@ public static class SolarScene
         sc.GSData = gs;
         sc.hudRef = hud;
         sc.musPlrRef = music;
-        sc.skyboxes = new[] { Mat(), Mat(), Mat(), Mat() };
+        sc.skyboxes = MenuScene.Skyboxes();
         sc.skyStruct = skyStruct;
         sc.worldsSingularity = new[] { singularity };
         sc.worldsLarge = new[] { large };
