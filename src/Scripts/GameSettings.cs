@@ -189,8 +189,8 @@ public class GameSettings : ScriptableObject
 	{
 		if(File.Exists(Application.persistentDataPath + CCTRLfile))
 		{
-			var rebinds = InputActions.FindActionMap("Player", false);
-			rebinds.Disable();
+			var playerMap = InputActions.FindActionMap("Player", false);
+			playerMap.Disable();
 
 			CtrlBindingWrapperClass data;
 			try
@@ -199,12 +199,12 @@ public class GameSettings : ScriptableObject
 			}
 			catch (ArgumentException)
 			{
-				rebinds.Enable();
+				playerMap.Enable();
 				return;
 			}
 			if (data == null)
 			{
-				rebinds.Enable();
+				playerMap.Enable();
 				return;
 			}
 
@@ -234,7 +234,7 @@ public class GameSettings : ScriptableObject
 					map.ApplyBindingOverride(i, newBinding);
 				}
 			}
-			rebinds.Enable();
+			playerMap.Enable();
 
 			Debug.Log("GameSettings: CONTROLS data loaded!");
 		}
@@ -242,18 +242,18 @@ public class GameSettings : ScriptableObject
 
 	private void SaveCtrl()
 	{
-		var actionMap = new CtrlBindingWrapperClass();
+		var data = new CtrlBindingWrapperClass();
 			
 		foreach (var map in this.InputActions.actionMaps)
 		{
 			foreach(var binding in map.bindings)
 			{
 				if(binding.effectivePath != binding.path || binding.effectiveProcessors != binding.processors)
-					actionMap.bindingList.Add(new CtrlBindingData(binding.id.ToString(), binding.effectivePath, binding.effectiveProcessors));
+					data.bindingList.Add(new CtrlBindingData(binding.id.ToString(), binding.effectivePath, binding.effectiveProcessors));
 			}
 		}
 		
-		File.WriteAllText(Application.persistentDataPath + CCTRLfile, JsonUtility.ToJson(actionMap));
+		File.WriteAllText(Application.persistentDataPath + CCTRLfile, JsonUtility.ToJson(data));
 		
 		Debug.Log("GameSettings: CONTROLS data saved!");
     }

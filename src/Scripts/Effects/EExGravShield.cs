@@ -15,7 +15,7 @@ public class EExGravShield : MonoBehaviour
     private System.Collections.Generic.List<GameObject> pullHitO = new System.Collections.Generic.List<GameObject>();
     private int pullLayerMask, pullTestLayerMask;
 
-    // bounce FX (integrated)
+    // bounce FX
     public AudioSource asBounce;
     public AudioClip[] acBounce;        // [0]=ding, [1]=impact
     private float bounce0Timer = 0f;    // simple cooldown for the ding
@@ -105,7 +105,7 @@ public class EExGravShield : MonoBehaviour
         }
     }
 
-    // ------------------------- COLLISION + BOUNCE (integrated) -------------------------
+    // ------------------------- COLLISION + BOUNCE -------------------------
     void OnTriggerEnter(Collider col)
     {
         switch (col.gameObject.tag)

@@ -119,16 +119,16 @@ public class EBlip : MonoBehaviour
             
             yield return new WaitForSeconds(Random.Range(moveDelayMin, moveDelayMax));
             
-            Vector3[] index =
+            Vector3[] dashDirs =
             {
                 transform.forward, -transform.forward, transform.right, -transform.right
             };
 
-            Vector3 chosenIndex = index[Random.Range(0, index.Length)];
+            Vector3 dashDir = dashDirs[Random.Range(0, dashDirs.Length)];
 
-            if (!eMain.CheckIfBlocked(chosenIndex, colliderRad, 15, 1 << LayerMask.NameToLayer("Enemy")))
+            if (!eMain.CheckIfBlocked(dashDir, colliderRad, 15, 1 << LayerMask.NameToLayer("Enemy")))
             {
-                eMain.rb.AddForce(chosenIndex * dashStrength, ForceMode.Impulse);
+                eMain.rb.AddForce(dashDir * dashStrength, ForceMode.Impulse);
             }
         }
     }

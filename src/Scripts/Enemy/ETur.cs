@@ -45,15 +45,15 @@ public class ETur : MonoBehaviour
                 Vector3.Dot((eMain.playerRef.transform.position - wpnSpawn.position).normalized, -this.transform.up) < 0.95f &&
                 eMain.shield > 0f)
             {
-                GameObject n = ObjectPooler.SharedInstance.GetPooledObject("WpnEF");
-                if (n != null)
+                GameObject wpnGo = ObjectPooler.SharedInstance.GetPooledObject("WpnEF");
+                if (wpnGo != null)
                 {
                     Quaternion rot = Quaternion.LookRotation(this.transform.InverseTransformDirection(eMain.playerRef.transform.position - wpnSpawn.position));
                     wpnSpawn.rotation = transform.rotation * rot;
-                    n.transform.position = wpnSpawn.position;
-                    n.transform.rotation = wpnSpawn.rotation;
-                    n.GetComponent<WpnEFireball>().owner = this.gameObject;
-                    n.SetActive(true);
+                    wpnGo.transform.position = wpnSpawn.position;
+                    wpnGo.transform.rotation = wpnSpawn.rotation;
+                    wpnGo.GetComponent<WpnEFireball>().owner = this.gameObject;
+                    wpnGo.SetActive(true);
                 }
             }
             yield return new WaitForSeconds(fireDelay);

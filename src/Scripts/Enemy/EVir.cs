@@ -140,7 +140,7 @@ public class EVir : MonoBehaviour
     private IEnumerator VirFireSeq()
     {
         virFireSeq = true;
-        virFireRotDir = (Random.value > 0.5f) ? true : false;
+        virFireRotDir = Random.value > 0.5f;
         chargeFX.Play();
         asChargeSFX.PlayOneShot(asChargeSFX.clip, asChargeSFX.volume);
         yield return new WaitForSeconds(virChargeTime);

@@ -138,12 +138,12 @@ public class PowL : MonoBehaviour
 
     private void CreatePowerup()
     {
-        float rND = Random.value;
+        float roll = Random.value;
         validPow.Clear();
 
         for (int i = 0; i < powWeight.Length; i++)
         {
-            if (rND <= powWeight[i])
+            if (roll <= powWeight[i])
             {
                 switch (i)
                 {

@@ -223,7 +223,7 @@ public class Player : MonoBehaviour
             isFire = false;
             return;
         }
-        isFire = val.isPressed ? true : false;
+        isFire = val.isPressed;
     }
 
     void OnFire2(InputValue val) {
@@ -254,8 +254,8 @@ public class Player : MonoBehaviour
             bombFX = null;
         }
 
-        int arrLength = Physics.OverlapSphereNonAlloc(transform.position, bombRadius, bombHitC, (1 << LayerMask.NameToLayer("Enemy")) | (1 << LayerMask.NameToLayer("WpnEnemy")) | (1 << LayerMask.NameToLayer("WpnEnemy2WpnPlayerHit")), QueryTriggerInteraction.Collide);
-        for (int i = 0; i < arrLength; i++) {
+        int hitCount = Physics.OverlapSphereNonAlloc(transform.position, bombRadius, bombHitC, (1 << LayerMask.NameToLayer("Enemy")) | (1 << LayerMask.NameToLayer("WpnEnemy")) | (1 << LayerMask.NameToLayer("WpnEnemy2WpnPlayerHit")), QueryTriggerInteraction.Collide);
+        for (int i = 0; i < hitCount; i++) {
             if (!bombHitO.Contains(bombHitC[i].gameObject)) {
                 if (bombHitC[i].gameObject.CompareTag("Enemy")) {
                     EMain e = bombHitC[i].gameObject.GetComponent<EMain>();
@@ -418,7 +418,6 @@ public class Player : MonoBehaviour
             isFire = false;
             isFireEX = false;
             isBoosting = false;
-            isFireEX = false;
         }
 
         if (Cursor.lockState != CursorLockMode.Locked) {

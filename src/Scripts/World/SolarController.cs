@@ -127,7 +127,7 @@ public class SolarController : MonoBehaviour
 
     private List<worldData> solarWorlds = new List<worldData>(); //Cached solar world data.
     private List<GameObject> cachedGravHooks = new List<GameObject>();
-    private Quaternion solarBaseRoation = Quaternion.Euler(0, 0, 0);
+    private Quaternion solarBaseRotation = Quaternion.Euler(0, 0, 0);
 
     //Timers
     float spawnTimer;
@@ -267,7 +267,7 @@ public class SolarController : MonoBehaviour
         skyStruct.SetActive(false);
         skyStruct.SetActive(true);
 
-        solarBaseRoation = Quaternion.Euler(Random.Range(-180f, 180f), Random.Range(-180f, 180f), 0);
+        solarBaseRotation = Quaternion.Euler(Random.Range(-180f, 180f), Random.Range(-180f, 180f), 0);
         solarWorlds.Clear();
         solarWorlds = new List<worldData>();
         cachedGravHooks.Clear();
@@ -336,7 +336,7 @@ public class SolarController : MonoBehaviour
 
             Vector3 sphereSpawnRot = Quaternion.Euler(
                 Random.Range(0, GetCurSolar().solarSpawnDeg),
-                Random.Range(0, GetCurSolar().solarSpawnDeg), 0) * solarBaseRoation * transform.forward;
+                Random.Range(0, GetCurSolar().solarSpawnDeg), 0) * solarBaseRotation * transform.forward;
 
             float solarDist = Random.Range(GetCurSolar().worldSpawnRangeMin, GetCurSolar().worldSpawnRangeMax);
             Vector3 sphereSpawnPos = sphereSpawnRot * solarDist;
@@ -493,7 +493,7 @@ public class SolarController : MonoBehaviour
         DimHyperspaceCam.Priority = 0;
         DimHyperspaceVisual.SetActive(false);
 
-        playerRef.gameObject.SetActive(true);
+        playerRef.SetActive(true);
         playerScriptRef.camScriptRef.PlaySpeedFX(true);
 
         DimSolarNotif();

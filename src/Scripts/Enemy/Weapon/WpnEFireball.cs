@@ -85,7 +85,7 @@ public class WpnEFireball : MonoBehaviour {
 			for (int i = 0; i < aoeHits; i++) {
 				if (!aoeHitO.Contains(aoeHitC[i].gameObject)) {
 					// Get the distance between this object and the fireball.
-					float dist = Mathf.Clamp01(1f - Vector3.Distance(aoeHitC[i].gameObject.transform.position, transform.position) / explosionRadius);
+					float dmgFactor = Mathf.Clamp01(1f - Vector3.Distance(aoeHitC[i].gameObject.transform.position, transform.position) / explosionRadius);
 
 					// Damage object owner if the object isn't damaging itself.
 					Player playerTmp;
@@ -94,9 +94,9 @@ public class WpnEFireball : MonoBehaviour {
 						case "Player":
 							playerTmp = aoeHitC[i].gameObject.GetComponent<Player>();
 							
-							if (playerTmp.ApplyDmg(dmg * dist, true, false, 2, transform.position, 4f)) {
+							if (playerTmp.ApplyDmg(dmg * dmgFactor, true, false, 2, transform.position, 4f)) {
 								playerTmp.rb.AddExplosionForce(explosionForce, transform.position, explosionRadius, 0f, ForceMode.Impulse);
-								playerTmp.DoBlastImpulse(transform.position, explosionForce * dist);
+								playerTmp.DoBlastImpulse(transform.position, explosionForce * dmgFactor);
 
 								aoeHitO.Add(aoeHitC[i].gameObject);
 							}
@@ -105,7 +105,7 @@ public class WpnEFireball : MonoBehaviour {
 						case "Enemy":
 							emainTmp = aoeHitC[i].gameObject.GetComponent<EMain>();
 
-							if (emainTmp.ApplyDmg(dmg * dist, false, false, 2, true)) {
+							if (emainTmp.ApplyDmg(dmg * dmgFactor, false, false, 2, true)) {
 								if (!emainTmp.isSteadfast) {
 									emainTmp.rb.AddExplosionForce(explosionForce, transform.position, explosionRadius, 0f, ForceMode.Impulse);
 								}

@@ -188,7 +188,7 @@ public class WpnEMissile : MonoBehaviour
                             Player pc = aoeHitC[a].gameObject.GetComponent<Player>();
                             if (pc.ApplyDmg(dmg * dmgFactor, true, false, 2, transform.position, 4f))
                             {
-                                pc.rb.AddExplosionForce(explosionForce, transform.position, explosionRadius * 1f, 0f, ForceMode.Impulse);
+                                pc.rb.AddExplosionForce(explosionForce, transform.position, explosionRadius, 0f, ForceMode.Impulse);
                                 pc.DoBlastImpulse(transform.position, explosionForce * dmgFactor);
                                 aoeHitO.Add(aoeHitC[a].gameObject);
                             };
@@ -200,7 +200,7 @@ public class WpnEMissile : MonoBehaviour
                             {
                                 if (!htc.isSteadfast)
                                 {
-                                    htc.rb.AddExplosionForce(explosionForce, transform.position, explosionRadius * 1f, 0f, ForceMode.Impulse);
+                                    htc.rb.AddExplosionForce(explosionForce, transform.position, explosionRadius, 0f, ForceMode.Impulse);
                                 }
                                 aoeHitO.Add(aoeHitC[a].gameObject);
                             };

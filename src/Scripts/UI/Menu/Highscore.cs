@@ -12,7 +12,7 @@ public class Highscore : MonoBehaviour
     List<HSEntry> ArcWinter = new List<HSEntry>();
     List<HSEntry> Dimension = new List<HSEntry>();
     private const string HSfile = "/HiScore.dat";
-    private const int numEntires = 3;
+    private const int numEntries = 3;
 
     private void Start()
     {
@@ -36,11 +36,11 @@ public class Highscore : MonoBehaviour
     [System.Serializable]
     private class HSData
     {
-        public HSEntry[] ArcSpring = new HSEntry[numEntires];
-        public HSEntry[] ArcSummer = new HSEntry[numEntires];
-        public HSEntry[] ArcAutumn = new HSEntry[numEntires];
-        public HSEntry[] ArcWinter = new HSEntry[numEntires];
-        public HSEntry[] Dimension = new HSEntry[numEntires];
+        public HSEntry[] ArcSpring = new HSEntry[numEntries];
+        public HSEntry[] ArcSummer = new HSEntry[numEntries];
+        public HSEntry[] ArcAutumn = new HSEntry[numEntries];
+        public HSEntry[] ArcWinter = new HSEntry[numEntries];
+        public HSEntry[] Dimension = new HSEntry[numEntries];
     }
 
     private void InitHS()
@@ -52,14 +52,14 @@ public class Highscore : MonoBehaviour
         ArcWinter.Clear();
         Dimension.Clear();
         string[] startNames = new string[8] { "JAN", "JON", "JIL", "JAY", "JOY", "JUN", "JIN", "JEN" };
-        for (int i =0;i<numEntires;i++)
+        for (int i =0;i<numEntries;i++)
         {
-            ArcSpring.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntires-i)*64), 0));
-            ArcSummer.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntires - i) * 16), 0));
+            ArcSpring.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntries-i)*64), 0));
+            ArcSummer.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntries - i) * 16), 0));
 
-            ArcAutumn.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntires - i) * 64), 0));
-            ArcWinter.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntires - i) * 8), 0));
-            Dimension.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntires - i) * 32), 0));
+            ArcAutumn.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntries - i) * 64), 0));
+            ArcWinter.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntries - i) * 8), 0));
+            Dimension.Add(new HSEntry(startNames[Random.Range(0, startNames.Length)], ((numEntries - i) * 32), 0));
         }
         SaveHS();
     }
@@ -77,7 +77,7 @@ public class Highscore : MonoBehaviour
     {
         HSData data = new HSData();
 
-        for(int i=0;i<numEntires;i++)
+        for(int i=0;i<numEntries;i++)
         {
             data.ArcSpring[i] = ArcSpring[i];
             data.ArcSummer[i] = ArcSummer[i];
@@ -119,7 +119,7 @@ public class Highscore : MonoBehaviour
             ArcWinter.Clear();
             Dimension.Clear();
 
-            for (int i = 0; i < numEntires; i++)
+            for (int i = 0; i < numEntries; i++)
             {
                 ArcSpring.Add(data.ArcSpring[i]);
                 ArcSummer.Add(data.ArcSummer[i]);
@@ -133,7 +133,7 @@ public class Highscore : MonoBehaviour
 
     public void UpdateHSByIdx(int table, int idx, string newId, int newScore, int newSolar)
     {
-        if (table < 0 || table > 4 || idx < 0 || idx >= numEntires)
+        if (table < 0 || table > 4 || idx < 0 || idx >= numEntries)
         {
             return;
         }
@@ -141,23 +141,23 @@ public class Highscore : MonoBehaviour
         {
             case 0:
                 ArcSpring.Insert(idx, new HSEntry(newId, newScore, newSolar));
-                ArcSpring.RemoveAt(numEntires);
+                ArcSpring.RemoveAt(numEntries);
                 break;
             case 1:
                 ArcSummer.Insert(idx, new HSEntry(newId, newScore, newSolar));
-                ArcSummer.RemoveAt(numEntires);
+                ArcSummer.RemoveAt(numEntries);
                 break;
             case 2:
                 ArcAutumn.Insert(idx, new HSEntry(newId, newScore, newSolar));
-                ArcAutumn.RemoveAt(numEntires);
+                ArcAutumn.RemoveAt(numEntries);
                 break;
             case 3:
                 ArcWinter.Insert(idx, new HSEntry(newId, newScore, newSolar));
-                ArcWinter.RemoveAt(numEntires);
+                ArcWinter.RemoveAt(numEntries);
                 break;
             case 4:
                 Dimension.Insert(idx, new HSEntry(newId, newScore, newSolar));
-                Dimension.RemoveAt(numEntires);
+                Dimension.RemoveAt(numEntries);
                 break;
         }
         SaveHS();
@@ -181,7 +181,7 @@ public class Highscore : MonoBehaviour
         rScore = 0;
         rSolar = 0;
 
-        if (table < 0 || table > 4 || idx < 0 || idx >= numEntires)
+        if (table < 0 || table > 4 || idx < 0 || idx >= numEntries)
         {
             return;
         }
@@ -234,7 +234,7 @@ public class Highscore : MonoBehaviour
         int tableIdx = season; //def. Arcade
         if (gameMode == 1) { tableIdx = 4; } // Dim mode
 
-        for (int i = 0; i < numEntires; i++)
+        for (int i = 0; i < numEntries; i++)
         {
             switch (tableIdx)
             {
